@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using LevelDesign;
-using AlreNor.Services.Audio;
 using AlreNor.Services.DevTools.EventListener;
 using AlreNor.Tools.Extensions;
-using Services.Ads;
-using UI.Behaviours;
 using UnityEngine;
 
 namespace FX

@@ -1,6 +1,5 @@
 using Gameplay.Player;
 using AlreNor.Services.DevTools.EventListener;
-using UI.Behaviours;
 using UnityEngine;
 using UnityEngine.UI;
 

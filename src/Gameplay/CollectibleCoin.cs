@@ -3,9 +3,6 @@ using AlreNor.Tools.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using AlreNor.Services.Audio;
-using AlreNor.Services.Social;
-using UI.Screens;
 
 namespace Gameplay
 {

@@ -1,4 +1,3 @@
-using Gameplay.CameraShaker;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.ExternalServices.Analytics;

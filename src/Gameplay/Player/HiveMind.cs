@@ -8,7 +8,6 @@ using AlreNor.Services.GameTools;
 using AlreNor.Services.GameTools.Csv;
 using AlreNor.Tools.Extensions;
 using UI.InGame;
-using Logger = UltimateLogger.Logger;
 
 namespace Gameplay.Player {
   /// <summary>

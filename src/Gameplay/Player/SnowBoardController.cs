@@ -1,4 +1,3 @@
-using AlreNor.Services.GameTools.Input;
 using System;
 using UnityEngine;
 

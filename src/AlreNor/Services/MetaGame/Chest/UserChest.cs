@@ -7,7 +7,6 @@ using AlreNor.Services.MetaGame.Shop;
 using AlreNor.Services.UI.UltimateConsole;
 using AlreNor.Tools.Extensions;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using AlreNorApplication = AlreNor.Services.GamingCloud.Application;
 
 namespace AlreNor.Services.MetaGame.Chest

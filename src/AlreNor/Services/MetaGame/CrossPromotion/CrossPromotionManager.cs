@@ -9,7 +9,6 @@ using AlreNor.Services.UI.UltimateConsole;
 using AlreNor.Tools.Extensions;
 using AlreNor.Tools.NET;
 using AlreNor.Tools.Unity;
-using Shell.Tools.Extensions;
 using RSG;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,5 +1,4 @@
 using AlreNor.Libs.JSON;
-using AlreNor.Services.RemoteConfig;
 using AlreNor.Tools.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
