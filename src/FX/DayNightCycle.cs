@@ -94,7 +94,7 @@ namespace FX
         [System.Serializable]
         class SpecialTimeOfDaySetting
         {
-            public SpecialModes.Mode mode;
+            public LevelDesign.SpecialModes.Mode mode;
             public TimeOfDaySetting setting;
         }
     }

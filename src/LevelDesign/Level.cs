@@ -16,5 +16,10 @@ namespace LevelDesign
         public List<Entities.LevelDesign.Difficulty> DifficultyComposition;
 
         public List<Pattern> FixedComposition;
+
+        public List<Pattern> Content => HasFixedComposition ? FixedComposition : new List<Pattern>();
+
+        public List<Entities.LevelDesign.Difficulty> RandomPatternDifficulty =>
+            HasFixedComposition ? new List<Entities.LevelDesign.Difficulty>() : DifficultyComposition;
     }
 }

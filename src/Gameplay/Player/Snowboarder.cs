@@ -326,7 +326,7 @@ namespace Gameplay.Player
                 var otherSnowboarder = other.gameObject.GetComponent<Snowboarder>();
                 if (otherSnowboarder == null || otherSnowboarder.IsBot) return;
 
-                EventListenerCenter.TriggerEvent("contender_hit", true);
+                EventListenerCenter.Default.Trigger("contender_hit", true);
                 Die();
                 var timeStopper = FindObjectOfType<TimeStopper>();
                 timeStopper.Freeze();

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using EasyUtils;
+using EasyUpgradeWindow = EasyUtils.EasyUpgradeWindow;
 using Gameplay;
 using Gameplay.Player;
 using AlreNor.Services.CustomUserData;

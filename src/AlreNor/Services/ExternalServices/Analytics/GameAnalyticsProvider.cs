@@ -14,14 +14,14 @@ namespace AlreNor.Services.ExternalServices.Analytics {
 		}
 
 		public void SendEvent (string key, Dictionary<string, object> parameters) {
-			// Start and end events must carry "progression01", or the lookup throws.
+			// Start and end events must carry "mode" (and may carry "level"), or the lookup throws.
 			if (string.Equals(key, CommonEventName.StartGame)) {
-				GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, parameters["progression01"].ToString(), parameters.ContainsKey("progression02") ? parameters["progression02"].ToString() : null);
+				GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, parameters["mode"].ToString(), parameters.ContainsKey("level") ? parameters["level"].ToString() : null);
 			}
 			else if (string.Equals(key, CommonEventName.EndGame)) {
 				var status = (string)parameters["status"];
-				// Any status other than "fail" counts as complete.
-				GameAnalytics.NewProgressionEvent(status!="fail" ? GAProgressionStatus.Complete : GAProgressionStatus.Fail, parameters["progression01"].ToString(), parameters.ContainsKey("progression02") ? parameters["progression02"].ToString() : null, null, parameters.ContainsKey("score") ? System.Convert.ToInt32(parameters["score"]) : 0);
+				// Any status other than FAILED counts as complete.
+				GameAnalytics.NewProgressionEvent(status!=nameof(COMPLETION_STATUS.FAILED) ? GAProgressionStatus.Complete : GAProgressionStatus.Fail, parameters["mode"].ToString(), parameters.ContainsKey("level") ? parameters["level"].ToString() : null, null, parameters.ContainsKey("score") ? System.Convert.ToInt32(parameters["score"]) : 0);
 			}
 			else if (string.Equals(key, CommonEventName.InAppTransactionSucceeded)) {
 				//already send in design and resources

@@ -93,7 +93,7 @@ namespace AlreNor.Services.ExternalServices.Analytics {
                 }
                 numberOfAttempt[lastModeNameStarted]++;
                 AnalyticsCenter.SendEvent(GAME_ATTEMPT, numberOfAttempt[lastModeNameStarted], values1);
-                if (status == COMPLETION_STATUS.COMPLETE) {
+                if (status == COMPLETION_STATUS.COMPLETED) {
                     AnalyticsCenter.SendEvent(GAME_REACHED, values1);
                     lastStageCleared[lastModeNameStarted] = lastLevelStarted;
                     // The attempt counter restarts at zero once a level is cleared, so it counts

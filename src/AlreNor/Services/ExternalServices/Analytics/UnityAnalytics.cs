@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace AlreNor.Services.ExternalServices.Analytics {
     public class UnityAnalytics : IAnalyticsProvider
     {
-        public bool IsReady => Analytics.enabled;
+        public bool IsReady => UnityEngine.Analytics.Analytics.enabled;
 
         public void Init () {
         }
@@ -33,7 +33,7 @@ namespace AlreNor.Services.ExternalServices.Analytics {
                     parameters[name] = keyArray[i];
                 }
             }
-            Analytics.CustomEvent(key, parameters);
+            UnityEngine.Analytics.Analytics.CustomEvent(key, parameters);
         }
     }
 }

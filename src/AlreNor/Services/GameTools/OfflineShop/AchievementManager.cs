@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AlreNor.Libs.JSON;
+using AlreNor.Managers.Utils;
 using AlreNor.Services.DevTools;
 using AlreNor.Services.MetaGame.Achievements;
 using AlreNor.Services.MetaGame.Achievements.Http;

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AlreNor.Libs.JSON;
+using AlreNor.Managers.Utils;
 using AlreNor.Services.DevTools;
 using AlreNor.Services.MetaGame.Achievements;
 using AlreNor.Services.MetaGame.Achievements.Http;

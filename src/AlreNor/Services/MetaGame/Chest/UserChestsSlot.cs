@@ -109,6 +109,7 @@ namespace AlreNor.Services.MetaGame.Chest
         public void ActivateOneUserChest(UserChest userChest)
         {
             userChest.SetActivatedAt(-1);
+            UserChests[UserChests.IndexOf(userChest)] = userChest;
             Save();
         }
     }

@@ -69,7 +69,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                 return null;
             string advertisingId = string.Empty;
             advertisingId = SystemInfo.deviceUniqueIdentifier;
-            string siteId = (ApplicationController.Application == null ? Application.identifier : ApplicationController.Application.Slug);
+            string siteId = (ApplicationController.Application == null ? UnityEngine.Application.identifier : ApplicationController.Application.Slug);
             JSONObject mBody = new JSONObject();
             mBody.Add("advertising_id", advertisingId);
             mBody.Add("site_id", siteId);

@@ -219,7 +219,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
 
         private string GetCrossPromoLocalPath(CrossPromotionModel crossPromotionModel)
         {
-	        var localFileFolder = Path.Combine(Application.persistentDataPath, "CrossPromoMedias");
+	        var localFileFolder = Path.Combine(UnityEngine.Application.persistentDataPath, "CrossPromoMedias");
             return Path.Combine(localFileFolder, GetCrossPromoVideoPlayerKey(crossPromotionModel)+".mp4");
         }
 

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace AlreNor.Tools.NET
+{
+    /// <summary>
+    /// Opens an application's page in the device's store.
+    /// </summary>
+    public class AppstoreHandler
+    {
+        public static AppstoreHandler Instance { get; } = new AppstoreHandler();
+
+        public void openAppInStore(string appId)
+        {
+            Application.OpenURL("market://details?id=" + appId);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the Unity engine's UnityEngine.EventSystems: the pointer click handler interface and its event data.
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
+    public class PointerEventData { }
+}
