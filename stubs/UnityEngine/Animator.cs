@@ -13,25 +13,22 @@ namespace UnityEngine
             public float weight;
         }
 
-        Dictionary<string, float> parameters;
-        Dictionary<int, LayerState> layers;
-
-        Dictionary<string, float> Parameters => parameters ??= new Dictionary<string, float>();
+        Dictionary<string, float> parameters = new Dictionary<string, float>();
+        Dictionary<int, LayerState> layers = new Dictionary<int, LayerState>();
 
         LayerState Layer(int layer)
         {
-            layers ??= new Dictionary<int, LayerState>();
             if (!layers.TryGetValue(layer, out var state))
                 layers[layer] = state = new LayerState { weight = layer == 0 ? 1 : 0 };
             return state;
         }
 
-        public float GetFloat(string name) => Parameters.TryGetValue(name, out var v) ? v : 0;
-        public void SetFloat(string name, float value) => Parameters[name] = value;
+        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) ? v : 0;
+        public void SetFloat(string name, float value) => parameters[name] = value;
         public bool GetBool(string name) => GetFloat(name) != 0;
-        public void SetBool(string name, bool value) => Parameters[name] = value ? 1 : 0;
+        public void SetBool(string name, bool value) => parameters[name] = value ? 1 : 0;
         public int GetInteger(string name) => (int)GetFloat(name);
-        public void SetInteger(string name, int value) => Parameters[name] = value;
+        public void SetInteger(string name, int value) => parameters[name] = value;
         public void SetTrigger(string name) => SetBool(name, true);
 
         public float GetLayerWeight(int layer) => Layer(layer).weight;

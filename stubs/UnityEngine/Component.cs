@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour (engine-core).
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -13,12 +12,6 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
 
-        public string tag
-        {
-            get => go.tag;
-            set => go.tag = value;
-        }
-
         public bool CompareTag(string tag) => go.CompareTag(tag);
 
         public T GetComponent<T>() => go.GetComponent<T>();
@@ -26,14 +19,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            go.SendMessage(methodName, value, options);
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            go.SendMessageUpwards(methodName, value, options);
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            go.BroadcastMessage(methodName, value, options);
+        public void SendMessageUpwards(string methodName, object value = null) => go.SendMessageUpwards(methodName, value);
     }
 
     /// <summary>A component that can be enabled; only enabled ones on active objects get OnEnable, Start and updates.</summary>
@@ -68,7 +54,7 @@ namespace UnityEngine
         {
             if (!go.activeInHierarchy || destroyed)
             {
-                Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
+                Debug.LogError($"Coroutine couldn't be started because the game object '{name}' is inactive!");
                 return null;
             }
             var c = new Coroutine(this, routine);

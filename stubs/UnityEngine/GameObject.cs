@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions
-    {
-        RequireReceiver,
-        DontRequireReceiver
-    }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -156,25 +150,22 @@ namespace UnityEngine
             return default;
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            Runtime.Message(new[] { this }, methodName, value, options);
+        public void SendMessage(string methodName, object value = null) =>
+            Runtime.Message(new[] { this }, methodName, value);
 
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessageUpwards(string methodName, object value = null)
         {
             var list = new List<GameObject>();
             for (var t = transform; t is not null; t = t.parentT) list.Add(t.gameObject);
-            Runtime.Message(list, methodName, value, options);
+            Runtime.Message(list, methodName, value);
         }
 
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void BroadcastMessage(string methodName, object value = null)
         {
             var list = new List<GameObject>();
             foreach (var t in GetComponentsInChildren<Transform>()) list.Add(t.gameObject);
-            Runtime.Message(list, methodName, value, options);
+            Runtime.Message(list, methodName, value);
         }
-
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {

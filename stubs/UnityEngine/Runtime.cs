@@ -98,8 +98,8 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>SendMessage family: every Behaviour on each active object, enabled or not.</summary>
-        internal static void Message(IEnumerable<GameObject> targets, string name, object arg, SendMessageOptions options)
+        /// <summary>SendMessage family: every Behaviour on each active object, enabled or not; a receiver is required.</summary>
+        internal static void Message(IEnumerable<GameObject> targets, string name, object arg)
         {
             bool received = false;
             foreach (var g in targets)
@@ -108,7 +108,7 @@ namespace UnityEngine
                 foreach (var c in g.components.ToArray())
                     if (c is Behaviour && !c.destroyed) received |= Send(c, name, arg);
             }
-            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {name} has no receiver!");
+            if (!received) Debug.LogError($"SendMessage {name} has no receiver!");
         }
 
         /// <summary>Awake (once) then OnEnable, when the behaviour's object is active in the scene.</summary>

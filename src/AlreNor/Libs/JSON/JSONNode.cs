@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -92,7 +91,6 @@ namespace AlreNor.Libs.JSON
 
         public override JSONNode this[string key] => _values.TryGetValue(key, out JSONNode value) ? value : new JSONNull();
 
-        public int Count => _values.Count;
         public IEnumerable<string> Keys => _values.Keys;
         public bool Has(string key) => _values.ContainsKey(key);
 

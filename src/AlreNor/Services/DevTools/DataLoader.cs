@@ -17,10 +17,11 @@ namespace AlreNor.Services.DevTools
     /// Posts data to a route of the cloud (CloudSettings.BaseUrl, with the app's slug in the
     /// App-Slug header), takes the answer's root key (the whole answer when null), builds the models
     /// from it and caches that node under the cache key for cacheTimeSpan timeUnits (negative:
-    /// forever). A cached node of the same route is used instead of the request unless forceReset. writeOnFiles keeps
-    /// the cache entry on disk, and with a file name a copy of the node under persistentDataPath.
-    /// The request runs synchronously. adminUse, isBackgroundCall and needSDKInitialized change
-    /// nothing here: this build has no admin session, loading screen or SDK start to wait for.
+    /// forever). A cached node of the same route is used instead of the request unless forceReset.
+    /// writeOnFiles keeps the cache entry on disk, and with a file name a copy of the node under
+    /// persistentDataPath. The request runs synchronously. adminUse, isBackgroundCall and
+    /// needSDKInitialized change nothing here: this build has no admin session, loading screen or
+    /// SDK start to wait for.
     /// </summary>
     public static class DataLoader
     {
