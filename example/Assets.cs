@@ -154,7 +154,7 @@ namespace Example
             Level("Levels/RandomLevels/Random1", null, "Easy", "Medium", "Hard", "Finish");
             Level("Levels/RandomLevels/Random2", null, "Medium", "Hard", "Hard", "Finish");
 
-            var palette = new[] { Color.white, Color.red, Color.blue, Color.green, Color.yellow, Color.magenta };
+            var palette = new[] { Color.white, new Color(1, 0, 0), new Color(0, 0, 1), Color.green, Color.yellow, new Color(1, 0, 1) };
             var skins = SkinIds();
             for (int i = 0; i < skins.Count; i++)
                 Host.RegisterAsset("Skins/" + skins[i], Rider(Host.NewAsset("Player"), false, palette[i % palette.Length]));
@@ -251,7 +251,7 @@ namespace Example
         /// animator, head, board, ragdoll, camera points, crown slot, effects and name label. Riders keep
         /// their height (y frozen): the engine stand-in has no collision response to hold them on the snow.
         /// </summary>
-        public static GameObject Rider(GameObject root, bool isBot, Color color)
+        public static GameObject Rider(GameObject root, bool isBot, Color color, float minimumSpeed = 20)
         {
             root.tag = isBot ? "Untagged" : "Player";
             root.layer = PlayerLayer;
@@ -306,7 +306,7 @@ namespace Example
             Make.Set<Flag>(Make.Ui("Flag", label, typeof(Image), typeof(Flag)), "allFlags", new[] { Make.Picture("FlagA"), Make.Picture("FlagB") });
 
             Make.Set(root.GetComponent<Snowboarder>(), "IsBot", isBot, "aerialSmoothing", 0.3f, "deathEjectionForce", 10,
-                "ForwardMinimumSpeed", 15f, "ForwardMaximumSpeed", isBot ? 24f : 25f, "TurningForce", 25f,
+                "ForwardMinimumSpeed", minimumSpeed, "ForwardMaximumSpeed", isBot ? 24f : 25f, "TurningForce", 25f,
                 "boosterSpeedBoost", 10f, "malusSpeedBoost", 8f, "BoosterDuration", 2f, "malusDuration", 1.5f, "boosterFxDuration", 1.5f,
                 "minDistanceFromGround", 1.5f, "ragdollRoot", ragdoll, "board", board, "frontSnow", Make.Fx("FrontSnow", root),
                 "impactFxPrefab", ImpactFx, "fxTrailBoost", boostTrail);

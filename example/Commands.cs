@@ -82,6 +82,10 @@ namespace Example
                         if (text != null && text.enabled && go.activeInHierarchy && text.text != "") Console.WriteLine($"{Path(go)}: {text.text}");
                     }
                     return;
+                case "dbg":
+                    foreach (var s in UnityEngine.Object.FindObjectsOfType<Gameplay.Player.Snowboarder>())
+                        Console.WriteLine($"DBG {s.name} pos={s.transform.position.x:F1},{s.transform.position.y:F1},{s.transform.position.z:F1} v={s.GetComponent<Rigidbody>().velocity.z:F1} racing={s.IsRacing} air={s.IsInAir} dead={s.IsDead} ts={Time.timeScale} t={Time.time:F1}");
+                    return;
                 default:
                     Console.WriteLine($"unknown command {args[0]}");
                     return;

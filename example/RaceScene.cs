@@ -67,10 +67,11 @@ namespace Example
             Set<GameCamera>(camera, "positionSmoothing", 0.15f, "RotationSmoothing", 0.1f, "cameraTilt", 0.2f, "minFov", 75f,
                 "maxFov", 100f, "fovSmooth", 1f, "cameraTarget", menuTarget, "cameraAnchor", menuAnchor);
 
-            var botColors = new[] { Color.red, Color.blue, Color.green };
+            var botColors = new[] { new Color(1, 0, 0), new Color(0, 0, 1), Color.green };
             var botX = new[] { -8f, -4f, 6f };
+            var botSpeed = new[] { 18f, 19.5f, 21f };
             for (int i = 0; i < 3; i++)
-                Assets.Rider(Root("Bot" + (i + 1)), true, botColors[i]).transform.position = new Vector3(botX[i], 0.1f, 3 + i);
+                Assets.Rider(Root("Bot" + (i + 1)), true, botColors[i], botSpeed[i]).transform.position = new Vector3(botX[i], 0.1f, 3 + i);
 
             BuildEnvironment(Root("Environment", typeof(DayNightCycle), typeof(Weather)));
             Set<TimeStopper>(Root("TimeStopper", typeof(TimeStopper)), "freezeDuration", 1f,
@@ -138,14 +139,14 @@ namespace Example
                 setting.GuiColor = gui;
                 return setting;
             }
-            var night = Look("Night", 0.3f, new Color(0.3f, 0.3f, 0.6f), false, true, false, Color.cyan);
+            var night = Look("Night", 0.3f, new Color(0.3f, 0.3f, 0.6f), false, true, false, new Color(0, 1, 1));
             var space = Look("Space", 0.5f, Color.white, false, false, true, Color.white);
             var sun = Node("Sun", environment, new Vector3(0, 80, 300), typeof(Sun), typeof(LensFlare));
             Set<Sun>(sun, "zOffset", 300f);
             Set<DayNightCycle>(environment, "settings", new List<TimeOfDaySetting>
                 {
                     Look("Day", 1f, Color.white, true, false, false, new Color(0.9137256f, 0.6078432f, 0.1490196f)),
-                    Look("Sunset", 0.7f, new Color(1, 0.6f, 0.4f), true, false, false, Color.red), night
+                    Look("Sunset", 0.7f, new Color(1, 0.6f, 0.4f), true, false, false, new Color(1, 0, 0)), night
                 },
                 "light", Node("Light", environment, typeof(Light)), "sun", sun, "moon", Node("Moon", environment),
                 "earth", Node("Earth", environment), "changeEvery", 6, "specialTimeOfDaySettings", new[]

@@ -7,9 +7,7 @@ namespace AlreNor.Tools.Extensions
     public enum RESCALE_MODE
     {
         /// <summary>The whole rect fits inside the area.</summary>
-        FIT,
-        /// <summary>The rect covers the whole area.</summary>
-        FILL
+        FIT
     }
 
     public static class UnityExtensions
@@ -30,14 +28,11 @@ namespace AlreNor.Tools.Extensions
             transform.position = new Vector3(x ?? position.x, y ?? position.y, z ?? position.z);
         }
 
-        /// <summary>Scales the rect's size to the area, keeping its aspect ratio.</summary>
+        /// <summary>Scales the rect's size to the area as the mode says, keeping its aspect ratio.</summary>
         public static void Rescale(this RectTransform rectTransform, float width, float height, RESCALE_MODE mode)
         {
             Vector2 size = rectTransform.sizeDelta;
-            float xScale = width / size.x;
-            float yScale = height / size.y;
-            float scale = mode == RESCALE_MODE.FIT ? Mathf.Min(xScale, yScale) : Mathf.Max(xScale, yScale);
-            rectTransform.sizeDelta = size * scale;
+            rectTransform.sizeDelta = size * Mathf.Min(width / size.x, height / size.y);
         }
 
         /// <summary>Runs action on the first frame where condition holds.</summary>

@@ -11,7 +11,6 @@ namespace AlreNor.Services.DevTools.Cache
     public enum TIME_UNIT
     {
         Seconds,
-        Minutes,
         Hours,
         Days
     }
@@ -32,6 +31,7 @@ namespace AlreNor.Services.DevTools.Cache
             public long LifeTime;
         }
 
+        /// <summary>Entries kept for this run, by their file path, so each device folder has its own.</summary>
         private static readonly Dictionary<string, Entry> InMemory = new Dictionary<string, Entry>();
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
 
@@ -61,14 +61,6 @@ namespace AlreNor.Services.DevTools.Cache
             T item = new T();
             item.Init(entry.Json.AsObject);
             return item;
-        }
-
-        public static List<T> GetList<T>(string key) where T : JSONBasedClass, new()
-        {
-            Entry entry = Read(key);
-            if (entry == null)
-                return null;
-            return entry.Value as List<T> ?? entry.Json.AsArray.ConvertIntoList<T>();
         }
 
         public static T GetValue<T>(string key, T defaultValue = default)
@@ -109,12 +101,12 @@ namespace AlreNor.Services.DevTools.Cache
                 LifeTime = lifeTime < 0 ? -1 : (long)(lifeTime * Milliseconds(timeUnit))
             };
             string path = PathOf(key);
-            InMemory.Remove(key);
+            InMemory.Remove(path);
             if (File.Exists(path))
                 File.Delete(path);
             if (!writeOnFiles)
             {
-                InMemory[key] = entry;
+                InMemory[path] = entry;
                 return;
             }
             Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -124,7 +116,7 @@ namespace AlreNor.Services.DevTools.Cache
         private static Entry Read(string key)
         {
             string path = PathOf(key);
-            if (!InMemory.TryGetValue(key, out Entry entry) && File.Exists(path))
+            if (!InMemory.TryGetValue(path, out Entry entry) && File.Exists(path))
             {
                 JSONNode stored = JSONNode.Parse(File.ReadAllText(path));
                 entry = new Entry { Json = stored["value"], Time = stored["time"], LifeTime = stored["lifetime"] };
@@ -143,7 +135,6 @@ namespace AlreNor.Services.DevTools.Cache
         {
             switch (unit)
             {
-                case TIME_UNIT.Minutes: return 60000;
                 case TIME_UNIT.Hours: return 3600000;
                 case TIME_UNIT.Days: return 86400000;
                 default: return 1000;
