@@ -140,7 +140,7 @@ namespace Example
 
             var patterns = new Dictionary<string, Pattern>
             {
-                ["EasySlope"] = Pattern("EasySlope", Difficulty.Easy, 100, coins: 2, boosters: 1),
+                ["EasySlope"] = Pattern("EasySlope", Difficulty.Easy, 100, coins: 2, obstacles: 1, boosters: 1),
                 ["EasyJump"] = Pattern("EasyJump", Difficulty.Easy, 120, coins: 1, jump: true),
                 ["MediumSlalom"] = Pattern("MediumSlalom", Difficulty.Medium, 120, coins: 2, obstacles: 3, boosters: 1),
                 ["HardRocks"] = Pattern("HardRocks", Difficulty.Hard, 140, coins: 2, obstacles: 5, jump: true),
@@ -289,9 +289,7 @@ namespace Example
             Make.Collider<BoxCollider>(pelvis, Vector3.zero, new Vector3(0.5f, 0.5f, 0.3f));
             Make.Node("CameraTarget", root, new Vector3(0, 1, 3), typeof(CameraTarget));
             Make.Node("CameraAnchor", root, new Vector3(0, 4, -8), typeof(CameraAnchor));
-            var boostTrail = Make.Node("BoostTrail", root);
-            Make.Fx("BoostParticles", boostTrail);
-            boostTrail.SetActive(false);
+            var boostTrail = Make.Fx("BoostTrail", root, false).gameObject;
             Make.Fx("SpeedUpgradeFx", root, false);
             Make.Set(Make.Node("AirTrail", root, typeof(FX.AirTrail)).GetComponent<FX.AirTrail>(), "target", board.transform);
 
@@ -324,7 +322,7 @@ namespace Example
             button.AddComponent<RectTransform>();
             button.AddComponent<Animator>();
             button.AddComponent<Button>();
-            Make.Label("SkinName", button);
+            button.AddComponent<Text>();
             SkinButton = Make.Set(button.AddComponent<SkinButton>(), "icon", Make.Ui("Icon", button, typeof(Image)));
 
             var popup = Host.NewAsset("GDPRPopup");

@@ -60,7 +60,7 @@ namespace Example
                     Host.SetPointer(false, pointer);
                     break;
                 case "touch":
-                    GameObject a = Find(args[1]), b = Find(args[2]);
+                    GameObject a = Find(args[1]), b = Find(args[2], a);
                     Host.Contact(a.GetComponent<Collider>(), b.GetComponent<Collider>(), Velocity(a) - Velocity(b));
                     break;
                 case "send":
@@ -69,11 +69,13 @@ namespace Example
                 case "load":
                     if (int.TryParse(args[1], out int index)) SceneManager.LoadScene(index);
                     else SceneManager.LoadScene(args[1]);
+                    Host.Step();
                     break;
                 case "away":
                     // The app closed that many hours: the saved collection time moves back, and the race scene starts again.
                     DataSave.Set("LastCollectedTime", DataSave.Get("LastCollectedTime", DateTime.Now).AddHours(-Number(args[1])));
                     SceneManager.LoadScene(0);
+                    Host.Step();
                     break;
                 case "screen":
                     foreach (var go in Host.SceneObjects())
@@ -85,6 +87,12 @@ namespace Example
                 case "dbg":
                     foreach (var s in UnityEngine.Object.FindObjectsOfType<Gameplay.Player.Snowboarder>())
                         Console.WriteLine($"DBG {s.name} pos={s.transform.position.x:F1},{s.transform.position.y:F1},{s.transform.position.z:F1} v={s.GetComponent<Rigidbody>().velocity.z:F1} racing={s.IsRacing} air={s.IsInAir} dead={s.IsDead} ts={Time.timeScale} t={Time.time:F1}");
+                    var cr = UnityEngine.Object.FindObjectOfType<Gameplay.Player.Crown>(); var cam = UnityEngine.Object.FindObjectOfType<Gameplay.GameCamera>();
+                    Console.WriteLine($"DBG crown={cr?.transform.position} cam={cam?.transform.position} fov={cam?.Camera.fieldOfView} first={UI.InGame.RankIndicator.GetFirst()?.name} rank={UI.InGame.RankIndicator.PlayerRank} g={Physics.gravity} level={LevelDesign.LevelBuilder.CurrentLevelIndex} fog={RenderSettings.fogEndDistance} sky={RenderSettings.skybox?.name}");
+                    var p = Gameplay.Player.Snowboarder.Player(); Console.WriteLine($"DBG player scale={p.transform.localScale} boost={p.boosterSpeedBoost} min={p.minDistanceFromGround} anchor={p.GetComponentInChildren<Gameplay.CameraAnchor>().transform.localPosition} anchorParent={p.GetComponentInChildren<Gameplay.CameraAnchor>().transform.parent.name} layer2={p.GetComponentInChildren<Animator>().GetLayerWeight(2)} skin={p.GetComponentInChildren<SkinnedMeshRenderer>().enabled} modes={string.Join(",", Host.SceneObjects().Where(g => g.name == "SpecialMode").Select(g => g.GetComponent<MonoBehaviour>().GetType().Name))}");
+                    return;
+                case "dbg2":
+                    foreach (var go in Host.SceneObjects()) if (go.name.Contains(args[1])) Console.WriteLine($"DBG2 {Path(go)} self={go.activeSelf} hier={go.activeInHierarchy}");
                     return;
                 default:
                     Console.WriteLine($"unknown command {args[0]}");
@@ -95,12 +103,13 @@ namespace Example
 
         /// <summary>
         /// A live scene object by name (a copy's "(Clone)" left off), by path ("Parent/Child", ancestors in
-        /// order) or by the text it shows; an active one first.
+        /// order) or by the text it shows; an active one first, then the one nearest to near.
         /// </summary>
-        static GameObject Find(string key)
+        static GameObject Find(string key, GameObject near = null)
         {
             var parts = key.Split('/');
-            var objects = Host.SceneObjects().OrderBy(g => g.activeInHierarchy ? 0 : 1).ToList();
+            var objects = Host.SceneObjects().OrderBy(g => g.activeInHierarchy ? 0 : 1)
+                .ThenBy(g => near == null ? 0 : Vector3.Distance(g.transform.position, near.transform.position)).ToList();
             var found = objects.FirstOrDefault(g => Matches(g, parts))
                         ?? objects.FirstOrDefault(g => g.GetComponent<Text>() is { } t && t.text == key);
             return found ?? throw new ArgumentException($"no object {key}");

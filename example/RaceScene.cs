@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Advertising;
 using AlreNor.Services.ExternalServices.Ads;
-using AlreNor.Services.MetaGame.CrossPromotion;
 using Analytics;
 using Challenges;
 using EasyUtils.EasyUpgradeWindow;
@@ -26,80 +25,89 @@ namespace Example
 {
     /// <summary>
     /// Scene 0, the race: riders, camera, level builder, menus, ads and analytics, with the values a
-    /// designer sets. Roots are built inactive and woken in the order their Awakes need.
+    /// designer sets. Each root is built inactive, its fields set, then woken, in the order their Awakes need.
     /// </summary>
     public static class RaceScene
     {
         public static void Build()
         {
-            var roots = new List<GameObject>();
-            GameObject Root(string name, params System.Type[] components)
+            GameObject Root(string name, params System.Type[] components) => Node(name, null, components);
+            GameObject Wake(GameObject root)
             {
-                var go = Node(name, null, components);
-                roots.Add(go);
-                return go;
+                root.SetActive(true);
+                return root;
             }
 
-            Root("LowMemory", typeof(LowMemoryTrigger));
-            var ids = Set(new MoPubPlateformIds(), "isActive", true);
-            Set<MoPubProvider>(Root("MoPub", typeof(MoPubProvider)), "androidIds", ids);
-            Set<CrossPromotionManager>(Root("CrossPromotionManager", typeof(CrossPromotionManager)),
-                "PreloadTypes", new List<CROSSPROMOTION_TYPE> { CROSSPROMOTION_TYPE.VIDEO_INTERSTITIAL_320_570 });
-            var ads = Root("Ads", typeof(AdvertisingBehaviour));
-            Root("Analytics", typeof(AnalyticsLogger));
+            Wake(Root("LowMemory", typeof(LowMemoryTrigger)));
+            Wake(Set<MoPubProvider>(Root("MoPub", typeof(MoPubProvider)), "androidIds", Set(new MoPubPlateformIds(), "isActive", true)).gameObject);
+            var popups = Wake(Root("PopupCanvas", typeof(RectTransform), typeof(Canvas)));
+            Wake(Set<AdvertisingBehaviour>(Root("Ads", typeof(AdvertisingBehaviour)), "minDelayBetweenInterstitial", 20f,
+                "maxDelayBetweenInterstitial", 90f, "nbGamesBetweenInterstitial", 3, "enableFirstAds", false,
+                "loadingScreenPrefab", Assets.LoadingScreen, "loadingParent", popups.transform, "gdprPopupParent", popups.transform,
+                "gdprPopupPrefab", Assets.GdprPopup).gameObject);
+            Wake(Root("Analytics", typeof(AnalyticsLogger)));
 
             var player = Assets.Rider(Root("Player"), false, Color.white);
             player.transform.position = new Vector3(0, 0.1f, 5);
+            Wake(player);
 
+            GameObject Point(string name, System.Type type, Vector3 position)
+            {
+                var point = Root(name, type);
+                point.transform.position = position;
+                return Wake(point);
+            }
+            var menuAnchor = Point("MenuCameraAnchor", typeof(CameraAnchor), new Vector3(3, 3, -2));
+            var menuTarget = Point("MenuCameraTarget", typeof(CameraTarget), new Vector3(0, 1, 5));
+            var shopAnchor = Point("ShopCameraAnchor", typeof(CameraAnchor), new Vector3(0, 2, 1));
+            var shopTarget = Point("ShopCameraTarget", typeof(CameraTarget), new Vector3(0, 1.2f, 5));
             var rig = Root("CameraRig", typeof(CameraOrientationOffseter));
             rig.transform.position = new Vector3(0, 6, -6);
             Set<CameraOrientationOffseter>(rig, "maxOffset", 1f);
-            var menuAnchor = Root("MenuCameraAnchor", typeof(CameraAnchor));
-            menuAnchor.transform.position = new Vector3(3, 3, -2);
-            var menuTarget = Root("MenuCameraTarget", typeof(CameraTarget));
-            menuTarget.transform.position = new Vector3(0, 1, 5);
-            var shopAnchor = Root("ShopCameraAnchor", typeof(CameraAnchor));
-            shopAnchor.transform.position = new Vector3(0, 2, 1);
-            var shopTarget = Root("ShopCameraTarget", typeof(CameraTarget));
-            shopTarget.transform.position = new Vector3(0, 1.2f, 5);
             var camera = Node("Main Camera", rig, typeof(Camera), typeof(GameCamera));
             camera.tag = "MainCamera";
             Set<GameCamera>(camera, "positionSmoothing", 0.15f, "RotationSmoothing", 0.1f, "cameraTilt", 0.2f, "minFov", 75f,
                 "maxFov", 100f, "fovSmooth", 1f, "cameraTarget", menuTarget, "cameraAnchor", menuAnchor);
+            Wake(rig);
 
             var botColors = new[] { new Color(1, 0, 0), new Color(0, 0, 1), Color.green };
             var botX = new[] { -8f, -4f, 6f };
             var botSpeed = new[] { 18f, 19.5f, 21f };
             for (int i = 0; i < 3; i++)
-                Assets.Rider(Root("Bot" + (i + 1)), true, botColors[i], botSpeed[i]).transform.position = new Vector3(botX[i], 0.1f, 3 + i);
+            {
+                var bot = Assets.Rider(Root("Bot" + (i + 1)), true, botColors[i], botSpeed[i]);
+                bot.transform.position = new Vector3(botX[i], 0.1f, 3 + i);
+                Wake(bot);
+            }
 
-            BuildEnvironment(Root("Environment", typeof(DayNightCycle), typeof(Weather)));
-            Set<TimeStopper>(Root("TimeStopper", typeof(TimeStopper)), "freezeDuration", 1f,
-                "curve", new AnimationCurve(new Keyframe(0, 0.05f), new Keyframe(1, 1)));
-            Set<GameOverTrigger>(Root("GameOverTrigger", typeof(GameOverTrigger)), "slowMo", 0.3f, "slowmoWaitTime", 1f,
-                "gameOverPosition", new Vector3(4, 1, 0));
-            Root("StartGate", typeof(DisappearingObject)).transform.position = new Vector3(0, 0, 8);
+            var environment = Root("Environment", typeof(DayNightCycle), typeof(Weather));
+            BuildEnvironment(environment);
+            Wake(environment);
+            Wake(Set<TimeStopper>(Root("TimeStopper", typeof(TimeStopper)), "freezeDuration", 1f,
+                "curve", new AnimationCurve(new Keyframe(0, 0.05f), new Keyframe(1, 1))).gameObject);
+            Wake(Set<GameOverTrigger>(Root("GameOverTrigger", typeof(GameOverTrigger)), "slowMo", 0.3f, "slowmoWaitTime", 1f,
+                "gameOverPosition", new Vector3(4, 1, 0)).gameObject);
+            Point("StartGate", typeof(DisappearingObject), new Vector3(0, 0, 8));
 
-            Root("Level", typeof(LevelBuilder));
-            Set<HiveMind>(Root("HiveMind", typeof(HiveMind)), "maximumContenderLagDistance", 50f, "maximumContenderLeadDistance", 30f,
+            Wake(Root("Level", typeof(LevelBuilder)));
+            Wake(Set<HiveMind>(Root("HiveMind", typeof(HiveMind)), "maximumContenderLagDistance", 50f, "maximumContenderLeadDistance", 30f,
                 "hiddenSpawnDistance", 10f, "bonusSpeedAfterCheating", new Vector2(10, 30), "slowDownMalus", new Vector2(10, 30),
-                "levelHalfWidth", 30f, "dontCheatAfterRaceCompletion", 80f);
+                "levelHalfWidth", 30f, "dontCheatAfterRaceCompletion", 80f).gameObject);
             var crown = Root("Crown", typeof(Crown));
             Set<Crown>(crown, "snapDistance", 1f, "smoothTime", 0.2f, "rotationSpeed", 90f, "heightOffset", 0.5f,
                 "defaultMesh", Node("CrownMesh", crown, typeof(MeshRenderer)), "specialRaceMesh", Node("SpecialCrownMesh", crown, typeof(MeshRenderer)));
+            Wake(crown);
 
             var canvas = Root("Canvas", typeof(RectTransform), typeof(Canvas));
-            var popups = Ui("Popups", canvas);
-            Set<AdvertisingBehaviour>(ads, "minDelayBetweenInterstitial", 20f, "maxDelayBetweenInterstitial", 90f,
-                "nbGamesBetweenInterstitial", 3, "enableFirstAds", false, "loadingScreenPrefab", Assets.LoadingScreen,
-                "loadingParent", popups.transform, "gdprPopupParent", popups.transform, "gdprPopupPrefab", Assets.GdprPopup);
             var inGame = InGameUi(canvas);
             StartMenuUi(canvas, inGame);
             var upgradeMenu = UpgradeMenuUi(canvas, shopAnchor, shopTarget);
             MenuDirectorUi(canvas, upgradeMenu);
             WelcomeBackUi(canvas);
+            CrossPromoScenes.AddToRaceScene(canvas);
+            Wake(canvas);
 
-            Set<ChallengeManager>(Root("ChallengeManager", typeof(ChallengeManager)), "challenges", new List<Challenge>
+            Wake(Set<ChallengeManager>(Root("ChallengeManager", typeof(ChallengeManager)), "challenges", new List<Challenge>
             {
                 NewChallenge("Flipper", "Do {0} flips", ChallengeType.Flip, 3, 20, 2),
                 NewChallenge("Bully", "Hit {0} riders", ChallengeType.Hit, 2, 10, 1),
@@ -107,9 +115,7 @@ namespace Example
                 NewChallenge("Survivor", "Finish {0} races", ChallengeType.DontDie, 2, 10, 1, withoutDying: true),
                 NewChallenge("Champion", "Win {0} races", ChallengeType.FinishFirst, 1, 10, 1),
                 NewChallenge("Collector", "Collect {0} coins", ChallengeType.CoinCollect, 8, 8, 0, resetOnRaceStart: true),
-            });
-
-            foreach (var root in roots) root.SetActive(true);
+            }).gameObject);
         }
 
         static Challenge NewChallenge(string title, string description, ChallengeType type, int goal, int maximumGoal, int step,
@@ -223,7 +229,7 @@ namespace Example
                 var tab = Button(name + "Tab", tabs, label, null, typeof(Tab));
                 var badge = Ui(name + "Notification", tab, typeof(Image), notification);
                 Label(name + "Badge", badge, "!");
-                var content = Ui(name + "Window", windows, typeof(Window));
+                var content = Ui(name + "Panel", Ui(name + "Window", windows, typeof(Window)));
                 Set<Tab>(tab, "toggledObj", content);
                 return (tab, content);
             }

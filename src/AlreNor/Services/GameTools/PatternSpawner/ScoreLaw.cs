@@ -71,9 +71,9 @@ namespace AlreNor.Services.GameTools.PatternSpawner
                 totalProbability += v.Weight;
             }
 
-            // The integer Random.Range excludes its upper bound, so rand is in 0..total inclusive.
-            // With weights 2 and 3 (total 5), rand 0–2 picks the first entry and 3–5 the second.
-            var rand = Random.Range(0, totalProbability + 1);
+            // The integer Random.Range excludes its upper bound, so rand is in 1..total inclusive.
+            // With weights 2 and 3 (total 5), rand 1–2 picks the first entry and 3–5 the second.
+            var rand = Random.Range(1, totalProbability + 1);
             foreach (var v in Probabilities)
             {
                 rand -= v.Weight;
