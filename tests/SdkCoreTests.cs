@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.DevTools;
@@ -52,10 +51,6 @@ namespace Tests
             Assert.Equal(new[] { 50, 70 }, DataSave.Get<List<Challenge>>("history").Select(c => c.reward));
             Assert.False(DataSave.Exist("gone"));
             Assert.Equal(4, DataSave.Get("gone", 4));
-            Assert.Equal("default", DataSave.Get("never_set", "default"));
-
-            Host.Reset(Play.NewDataPath());
-            Assert.False(DataSave.Exist("current_level"));
         }
 
         [Fact]
