@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using AlreNor.Services.ExternalServices.Ads;
-using AlreNor.Services.MetaGame.Chest.Unity;
 using Entities.LevelDesign;
 using Gameplay;
 using Gameplay.Player;

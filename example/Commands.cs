@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -83,16 +82,6 @@ namespace Example
                         var text = go.GetComponent<Text>();
                         if (text != null && text.enabled && go.activeInHierarchy && text.text != "") Console.WriteLine($"{Path(go)}: {text.text}");
                     }
-                    return;
-                case "dbg":
-                    foreach (var s in UnityEngine.Object.FindObjectsOfType<Gameplay.Player.Snowboarder>())
-                        Console.WriteLine($"DBG {s.name} pos={s.transform.position.x:F1},{s.transform.position.y:F1},{s.transform.position.z:F1} v={s.GetComponent<Rigidbody>().velocity.z:F1} racing={s.IsRacing} air={s.IsInAir} dead={s.IsDead} ts={Time.timeScale} t={Time.time:F1}");
-                    var cr = UnityEngine.Object.FindObjectOfType<Gameplay.Player.Crown>(); var cam = UnityEngine.Object.FindObjectOfType<Gameplay.GameCamera>();
-                    Console.WriteLine($"DBG crown={cr?.transform.position} cam={cam?.transform.position} fov={cam?.Camera.fieldOfView} first={UI.InGame.RankIndicator.GetFirst()?.name} rank={UI.InGame.RankIndicator.PlayerRank} g={Physics.gravity} level={LevelDesign.LevelBuilder.CurrentLevelIndex} fog={RenderSettings.fogEndDistance} sky={RenderSettings.skybox?.name}");
-                    var p = Gameplay.Player.Snowboarder.Player(); Console.WriteLine($"DBG player scale={p.transform.localScale} boost={p.boosterSpeedBoost} min={p.minDistanceFromGround} anchor={p.GetComponentInChildren<Gameplay.CameraAnchor>().transform.localPosition} anchorParent={p.GetComponentInChildren<Gameplay.CameraAnchor>().transform.parent.name} layer2={p.GetComponentInChildren<Animator>().GetLayerWeight(2)} skin={p.GetComponentInChildren<SkinnedMeshRenderer>().enabled} modes={string.Join(",", Host.SceneObjects().Where(g => g.name == "SpecialMode").Select(g => g.GetComponent<MonoBehaviour>().GetType().Name))}");
-                    return;
-                case "dbg2":
-                    foreach (var go in Host.SceneObjects()) if (go.name.Contains(args[1])) Console.WriteLine($"DBG2 {Path(go)} self={go.activeSelf} hier={go.activeInHierarchy}");
                     return;
                 default:
                     Console.WriteLine($"unknown command {args[0]}");

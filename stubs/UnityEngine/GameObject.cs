@@ -131,12 +131,13 @@ namespace UnityEngine
             return list.ToArray();
         }
 
+        // The object searched from always counts, active or not; includeInactive is about its children.
         static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
             foreach (var c in go.components)
                 if (c is T t) list.Add(t);
-            foreach (var child in go.transform.children) Collect(child.gameObject, includeInactive, list);
+            foreach (var child in go.transform.children)
+                if (includeInactive || child.gameObject.activeInHierarchy) Collect(child.gameObject, includeInactive, list);
         }
 
         public T GetComponentInParent<T>(bool includeInactive = false)
