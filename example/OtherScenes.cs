@@ -5,19 +5,13 @@ using LevelDesign.SpecialModes;
 using UI;
 using UI.GameOver;
 using UI.StartMenu;
+using Shell.Template.Chests.UserChests;
 using UnityEngine;
 using UnityEngine.UI;
 using static Example.Make;
 
 namespace Example
 {
-    /// <summary>
-    /// The scene's chest list. ChestsContainerComponent is abstract; this scene uses it as it is.
-    /// </summary>
-    public class LootBoxChests : ChestsContainerComponent
-    {
-    }
-
     /// <summary>The scenes the code loads by name besides the race: the between-races progression and the loot box.</summary>
     public static class OtherScenes
     {
@@ -48,8 +42,8 @@ namespace Example
         {
             var root = Node("LootBox", null, typeof(RectTransform), typeof(Canvas));
             Label("LootBoxTitle", root, "Your chests");
-            var chests = Ui("Chests", root, typeof(LootBoxChests));
-            Set<LootBoxChests>(chests, "ChestsContainer", Ui("ChestSlots", chests), "ChestPrefab", Assets.Chest);
+            var chests = Ui("Chests", root, typeof(CustomChestsContainerComponent));
+            Set<CustomChestsContainerComponent>(chests, "ChestsContainer", Ui("ChestSlots", chests), "ChestPrefab", Assets.Chest);
             Button("BackButton", root, "Back", MenuDirector.GoToMainScene);
             root.SetActive(true);
         }

@@ -117,7 +117,7 @@ namespace Example
             Assets.Register();
             OtherScenes.LootBox();
             Host.Step();
-            var chests = Object.FindObjectOfType<LootBoxChests>().ChestsContainer.GetComponentsInChildren<CustomChestComponent>();
+            var chests = Object.FindObjectOfType<CustomChestsContainerComponent>().ChestsContainer.GetComponentsInChildren<CustomChestComponent>();
             o.AppendLine($"loot box shows {chests.Length} chests");
             UserChest first = chests[0]._userChest, second = chests[1]._userChest;
             Host.Click(chests[0].transform.Find("ActivateButton").GetComponent<Button>());
