@@ -13,6 +13,20 @@ namespace Example
     {
         public static void Start(string dataPath = null)
         {
+            StartCloud();
+            Host.Reset(dataPath ?? Path.Combine(Path.GetTempPath(), "snowboard-example"));
+            Assets.Register();
+            Host.RegisterScene("Race", RaceScene.Build);
+            Host.RegisterScene("Progression", OtherScenes.Progression);
+            Host.RegisterScene("LootBox", OtherScenes.LootBox);
+            CrossPromoScenes.Register();
+            Host.LoadFirstScene();
+            Host.Step(5);
+        }
+
+        /// <summary>The cloud stand-in on the port of settings.json, or a free one when that is taken; the client points at it.</summary>
+        public static void StartCloud()
+        {
             try
             {
                 CloudServer.Start(new Uri(CloudSettings.BaseUrl).Port);
@@ -26,14 +40,6 @@ namespace Example
                 CloudServer.Start(port);
             }
             CloudSettings.BaseUrl = CloudServer.BaseUrl;
-            Host.Reset(dataPath ?? Path.Combine(Path.GetTempPath(), "snowboard-example"));
-            Assets.Register();
-            Host.RegisterScene("Race", RaceScene.Build);
-            Host.RegisterScene("Progression", OtherScenes.Progression);
-            Host.RegisterScene("LootBox", OtherScenes.LootBox);
-            CrossPromoScenes.Register();
-            Host.LoadFirstScene();
-            Host.Step(5);
         }
 
         public static void Stop() => CloudServer.Stop();

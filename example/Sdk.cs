@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.GameTools.OfflineShop;
 using AlreNor.Services.GameTools.PatternSpawner;
 using AlreNor.Services.GamingCloud;
-using AlreNor.Services.GamingCloud.WorkspaceSettings;
 using AlreNor.Services.MetaGame.Chest;
 using AlreNor.Services.MetaGame.DailyRewards;
 using AlreNor.Services.MetaGame.Money;
@@ -63,12 +60,7 @@ namespace Example
     {
         public static void Run()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            CloudServer.Start(port);
-            CloudSettings.BaseUrl = CloudServer.BaseUrl;
+            Game.StartCloud();
             string device = Path.Combine(Path.GetTempPath(), "snowboard-sdk");
             if (Directory.Exists(device)) Directory.Delete(device, true);
             Host.Reset(device);

@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using AlreNor.Services.GamingCloud.WorkspaceSettings;
-using Cloud;
 using Example;
 using UnityEngine;
 
@@ -29,12 +25,7 @@ namespace Tests
         /// <summary>An empty scene on a fresh device with the cloud stand-in answering.</summary>
         public static string StartSdk(string dataPath = null)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            CloudServer.Start(port);
-            CloudSettings.BaseUrl = CloudServer.BaseUrl;
+            Game.StartCloud();
             dataPath ??= NewDataPath();
             Host.Reset(dataPath);
             return dataPath;

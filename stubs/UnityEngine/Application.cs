@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Application (engine-core): a player on a phone with the
+// Stand-in for the Unity engine's Application: a player on a phone with the
 // data path the host sets; OpenURL prints a line.
 using System;
 using System.IO;

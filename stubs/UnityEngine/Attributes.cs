@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's script attributes (engine-core): serializer and editor hints; RequireComponent
+// Stand-in for the Unity engine's script attributes: serializer and editor hints; RequireComponent
 // is honoured by AddComponent.
 using System;
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour (engine-core).
+// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour.
 using System.Collections;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's coroutines (engine-core): Coroutine, yield instructions, AsyncOperation.
+// Stand-in for the Unity engine's coroutines: Coroutine, yield instructions, AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;

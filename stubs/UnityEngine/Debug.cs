@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Debug (engine-core): each call prints one line to standard output.
+// Stand-in for the Unity engine's Debug: each call prints one line to standard output.
 using System;
 
 namespace UnityEngine

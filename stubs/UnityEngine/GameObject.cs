@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's GameObject (engine-core): components, activation, tags, layers, scenes, messages.
+// Stand-in for the Unity engine's GameObject: components, activation, tags, layers, scenes, messages.
 using System;
 using System.Collections.Generic;
 

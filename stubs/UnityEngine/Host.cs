@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's host side (engine-core): what the engine does around the scripts, driven
-// by the example and the tests (see coord/HOST_API.md): reset, assets, scenes, frames, input, contacts, clicks.
+// Stand-in for the Unity engine's host side: what the engine does around the scripts, driven
+// by the example and the tests: reset, assets, scenes, frames, input, contacts, clicks.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input (engine-core): mouse button 0, pointer position and gyroscope as
+// Stand-in for the Unity engine's Input: mouse button 0, pointer position and gyroscope as
 // the host sets them (Host.SetPointer, Input.gyro).
 namespace UnityEngine
 {

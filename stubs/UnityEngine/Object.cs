@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UnityEngine.Object (engine-core): names, ids, destroyed-equals-null,
+// Stand-in for the Unity engine's UnityEngine.Object: names, ids, destroyed-equals-null,
 // Destroy, DontDestroyOnLoad, FindObjectOfType(s) and Instantiate's deep copy of a hierarchy.
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's physics (engine-core): Rigidbody integration in the fixed step (no collision
+// Stand-in for the Unity engine's physics: Rigidbody integration in the fixed step (no collision
 // response), colliders with world bounds, ray and sphere casts against those bounds, Collision data for the
 // contacts the host raises, and the Mesh whose bounds a MeshCollider uses.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's PlayerPrefs (engine-core): int, float and string values kept in
+// Stand-in for the Unity engine's PlayerPrefs: int, float and string values kept in
 // PlayerPrefs.json under Application.persistentDataPath, written on each change.
 using System.Collections.Generic;
 using System.IO;

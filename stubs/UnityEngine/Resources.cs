@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Resources and ScriptableObject (engine-core): Load/LoadAll read the asset
+// Stand-in for the Unity engine's Resources and ScriptableObject: Load/LoadAll read the asset
 // registry the host fills (Host.RegisterAsset).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's player loop (engine-core): object registry, lifecycle messages found by
+// Stand-in for the Unity engine's player loop: object registry, lifecycle messages found by
 // reflection, activation, destruction and the frame step; and Time.
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's scene management (engine-core): scenes are built by builders the host
+// Stand-in for the Unity engine's scene management: scenes are built by builders the host
 // registers; loads and unloads happen at the end of the frame.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Transform and RectTransform (engine-core): hierarchy, sibling order,
+// Stand-in for the Unity engine's Transform and RectTransform: hierarchy, sibling order,
 // local and world position, rotation and scale.
 using System.Collections;
 using System.Collections.Generic;
