@@ -89,7 +89,6 @@ namespace Example
                 "gameOverPosition", new Vector3(4, 1, 0)).gameObject);
             Point("StartGate", typeof(DisappearingObject), new Vector3(0, 0, 8));
 
-            Wake(Root("Level", typeof(LevelBuilder)));
             Wake(Set<HiveMind>(Root("HiveMind", typeof(HiveMind)), "maximumContenderLagDistance", 50f, "maximumContenderLeadDistance", 30f,
                 "hiddenSpawnDistance", 10f, "bonusSpeedAfterCheating", new Vector2(10, 30), "slowDownMalus", new Vector2(10, 30),
                 "levelHalfWidth", 30f, "dontCheatAfterRaceCompletion", 80f).gameObject);
@@ -106,6 +105,8 @@ namespace Example
             WelcomeBackUi(canvas);
             CrossPromoScenes.AddToRaceScene(canvas);
             Wake(canvas);
+            // After the canvas: MenuDirector hears a win before LevelBuilder moves the index to the next level.
+            Wake(Root("Level", typeof(LevelBuilder)));
 
             Wake(Set<ChallengeManager>(Root("ChallengeManager", typeof(ChallengeManager)), "challenges", new List<Challenge>
             {

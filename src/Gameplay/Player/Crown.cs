@@ -80,7 +80,7 @@ namespace Gameplay.Player {
     Vector3 ComputePosition() {
       Vector3 current = this.ShouldSnap
         ? this.target.transform.position
-        : Vector3.SmoothDamp(transform.position, this.target.transform.position, ref velocity, smoothTime / Mathf.Clamp(TargetDistance, 0.5f, 1));
+        : Vector3.SmoothDamp(transform.position - new Vector3(0, heightOffset, 0), this.target.transform.position, ref velocity, smoothTime / Mathf.Clamp(TargetDistance, 0.5f, 1));
       // The offset is added after smoothing, so SmoothDamp chases the slot itself while the crown
       // sits heightOffset above it.
       return current + new Vector3(0, heightOffset, 0);

@@ -167,7 +167,7 @@ namespace Gameplay.Player {
       foreach (var activeContender in allYetAlive) {
         var lag = GetLag(activeContender);
         // Positive lag means the contender is behind the player.
-        var isBehindPlayer = lag < 0;
+        var isBehindPlayer = lag > 0;
         // Contenders level with or ahead of the player are invincible; only those behind can be
         // killed.
         activeContender.IsInvincible = !isBehindPlayer;

@@ -80,13 +80,14 @@ namespace Gameplay.Player {
       left = 0f;
       right = 0f;
 
-      // Pickups count twice as much as obstacles, so a rider will accept some risk to reach one.
-      left += TestAttraction(true) * 2;
+      // A pickup pulls toward its side and counts twice as much as an obstacle pushes away, so a
+      // rider will accept some risk to reach one.
+      left -= TestAttraction(true) * 2;
       left += TestAvoidance(true);
 
-      // Right-side scores are negated, making the total negative for one side and positive for the
-      // other.
-      right -= TestAttraction(false) * 2;
+      // Right-side scores take the opposite signs, making the total negative for one side and
+      // positive for the other.
+      right += TestAttraction(false) * 2;
       right -= TestAvoidance(false);
 
       total = right + left + ComputeDecisionForce();

@@ -13,7 +13,7 @@ namespace LevelDesign.SpecialModes
         /// <summary>
         /// Takes effect only on "reset_player"; nothing is applied when the component is added.
         /// </summary>
-        private void Start()
+        private void Awake()
         {
             EventListenerCenter.Default.SubscribeUntilDestroy("reset_player", gameObject, delegate(bool b) { Apply(); });
         }

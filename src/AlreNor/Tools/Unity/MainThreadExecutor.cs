@@ -39,7 +39,7 @@ namespace AlreNor.Tools.Unity
         /// <summary>Runs the action at once on the main thread; from another thread, at the next frame.</summary>
         public static void Execute(Action action)
         {
-            if (_mainThread == null || _mainThread == Thread.CurrentThread)
+            if (_instance == null || _mainThread == Thread.CurrentThread)
             {
                 action();
                 return;
