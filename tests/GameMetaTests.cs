@@ -9,7 +9,6 @@ using Example;
 using Gameplay;
 using Gameplay.Player;
 using LevelDesign;
-using UI;
 using UI.Shop;
 using UI.Upgrade;
 using UnityEngine;

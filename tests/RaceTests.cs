@@ -5,7 +5,6 @@ using System.Linq;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.ExternalServices.Ads;
 using Example;
-using FX;
 using Gameplay;
 using Gameplay.Player;
 using LevelDesign;
@@ -25,18 +24,28 @@ namespace Tests
     {
         public RaceTests()
         {
-            // A new app process: no AdsCenter yet (it keeps the provider of the scene that made it) and a fill for
-            // every ad; the riders' random picks are made repeatable.
-            typeof(AdsCenter).GetProperty("Instance").SetValue(null, null);
-            typeof(MoPubProvider).GetProperty("Instance").SetValue(null, null);
-            MoPubProvider.NoFill = false;
+            NewProcess();
             UnityEngine.Random.InitState(7);
         }
 
         public void Dispose()
         {
-            MoPubProvider.NoFill = false;
+            NewProcess();
             Game.Stop();
+        }
+
+        /// <summary>
+        /// Statics Host.Reset does not reach, as a new app process has them (also on the way out): no AdsCenter
+        /// (it keeps the provider of the scene that made it), a fill for every ad, no challenge left by an earlier
+        /// test (it would pay into the wallet).
+        /// </summary>
+        static void NewProcess()
+        {
+            typeof(AdsCenter).GetProperty("Instance").SetValue(null, null);
+            typeof(MoPubProvider).GetProperty("Instance").SetValue(null, null);
+            MoPubProvider.NoFill = false;
+            Challenges.ChallengeManager.CurrentChallenge = null;
+            Challenges.ChallengeManager.hasChallengeCompletionNotification = false;
         }
 
         static GameObject Find(string name) => Host.SceneObjects().Where(g => g.activeInHierarchy).First(g => g.name == name || g.name == name + "(Clone)");
@@ -318,21 +327,21 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("wait 1.5", 2)]
-        [InlineData("wait 0.15", 0)]
-        [InlineData("touch Player/Head Ground", 0)]
-        [InlineData("no ramp", 0)]
-        public void Flips_count_whole_turns_held_after_a_loop_jump_and_need_a_clean_landing(string variant, int turns)
+        [InlineData(true, 1.5, false, "FLIP BOOST x2")]
+        [InlineData(true, 0.15, false, null)]
+        [InlineData(true, 0.8, true, null)]
+        [InlineData(false, 0.8, false, null)]
+        public void Flips_count_whole_turns_held_after_a_loop_jump_and_need_a_clean_landing(bool ramp, double hold, bool headFall, string boost)
         {
             Play.StartGame();
             StartRace();
             RunUntil(() => Z(Player) > 149);
-            if (variant != "no ramp") Play.Run("touch Player Ramp");
-            Play.Run("press 540 900", variant.StartsWith("wait") ? variant : "wait 0.8", "release");
-            if (variant.StartsWith("touch")) Play.Run(variant);
-            var screen = Play.Run("touch Player Landing", "screen");
-            Assert.Equal(turns > 0, screen.Contains("FLIP BOOST"));
-            Assert.Equal(turns > 0, screen.Contains($"FLIP BOOST x{turns}") && Velocity(Player).z > 25);
+            if (ramp) Play.Run("touch Player Ramp");
+            Play.Run("press 540 900", FormattableString.Invariant($"wait {hold}"), "release");
+            if (headFall) Play.Run("touch Player/Head Ground");
+            Play.Run("touch Player Landing");
+            Assert.Equal(boost, Shown("FlipBoostFx") ? Text("FlipBoostText") : null);
+            Assert.Equal(boost != null, Velocity(Player).z > 25);
         }
 
         [Fact]
@@ -347,7 +356,7 @@ namespace Tests
             });
             DataSave.Set("upgrade_Earning_level", 5);
             DataSave.Set("current_level", 10);
-            Assert.Equal((int)(68 * 1.2f * 10), menu.ComputeEarning(1, 1, true));
+            Assert.Equal(816, menu.ComputeEarning(1, 1, true));
         }
 
         [Fact]
