@@ -20,32 +20,11 @@ namespace Tests
     /// <summary>Issue 5: consent popup, banner, interstitial pacing, rewarded ads and analytics.</summary>
     public class AdsTests : IDisposable
     {
-        public AdsTests() => NewProcess();
-
         public void Dispose()
         {
-            NewProcess();
+            MoPubProvider.NoFill = false;
             Game.Stop();
         }
-
-        /// <summary>
-        /// The statics a new app process starts without and Host.Reset does not reach: AdsCenter.Instance
-        /// (keeps its first provider and game counter), MoPubProvider.Instance and NoFill, AnalyticsCenter's
-        /// providers and waiting events, GameEvents' counters, session count and open menu.
-        /// </summary>
-        static void NewProcess()
-        {
-            typeof(AdsCenter).GetProperty("Instance").SetValue(null, null);
-            typeof(MoPubProvider).GetProperty("Instance").SetValue(null, null);
-            MoPubProvider.NoFill = false;
-            typeof(AnalyticsCenter).GetField("_providers", Private).SetValue(null, null);
-            ((System.Collections.IList)typeof(AnalyticsCenter).GetField("_pending", Private).GetValue(null)).Clear();
-            foreach (var name in new[] { "numberOfRetry", "numberOfAttempt", "lastStageCleared", "lastOpenedMenuName" })
-                typeof(GameEvents).GetField(name, Private).SetValue(null, null);
-            typeof(GameEvents).GetField("sessionCount", Private).SetValue(null, 1);
-        }
-
-        const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
 
         static string Capture(Action action)
         {
@@ -191,11 +170,9 @@ namespace Tests
             Assert.DoesNotContain("GDPR popup consent", close);
             Assert.True(AdsCenter.Instance.IsInterstitialReady && AdsCenter.Instance.IsRewardedReady);
 
-            NewProcess();
             Play.StartGame(path);
             Assert.True(Live("GDPRPopup"));
             Play.Run("click AcceptButton", "wait 1.5");
-            NewProcess();
             Assert.DoesNotContain("GDPR popup show", Capture(() => Play.StartGame(path)));
             Assert.False(Live("GDPRPopup"));
         }
@@ -229,7 +206,6 @@ namespace Tests
             Assert.False(EndGame());
             Assert.False(EndGame());
 
-            NewProcess();
             StartAccepted(path);
             AdsCenter.Instance.SetMinDelayBetweenInterstitial(0);
             Assert.Contains("[MoPub] Interstitial shown", Capture(() => Assert.True(Get(AdsCenter.Instance.DisplayEndGameInterstitial()))));
@@ -265,7 +241,7 @@ namespace Tests
             Assert.Throws<ProviderNotSetupException>(() => AdsCenter.Instance.LoadInterstitial());
             Assert.False(AdsCenter.Instance.ShouldPlayInterstitial());
 
-            NewProcess();
+            Play.NewProcess();
             new GameObject("MoPub").AddComponent<MoPubProvider>();
             Assert.Throws<InactivePlatformException>(() => AdsCenter.Init());
             Assert.Null(AdsCenter.Instance);
@@ -325,7 +301,6 @@ namespace Tests
             Assert.Equal(1, Count(first, @"\[Facebook\] LogAppEvent game reached"));
             Assert.Equal(1, Count(first, @"\[Facebook\] LogAppEvent game retry"));
 
-            NewProcess();
             Play.StartSdk(path);
             string second = Capture(() =>
             {

@@ -21,13 +21,6 @@ namespace Tests
     {
         const string VideoType = "video_interstitial_320_570";
 
-        public CrossPromotionTests()
-        {
-            // The SDK's statics start empty in a new app process; Host.Reset does not reach them.
-            CrossPromotionController.promotions = null;
-            CrossPromotionManager.CrossPromotionVideoPlayer.Clear();
-        }
-
         public void Dispose()
         {
             MoPubProvider.NoFill = false;

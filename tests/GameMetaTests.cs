@@ -18,32 +18,13 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    /// <summary>
-    /// Issue 6, jobs 5-9: skins, challenges, welcome back, between races, special modes. Statics that
-    /// outlive Host.Reset and are reset here: ChallengeManager.CurrentChallenge and
-    /// hasChallengeCompletionNotification, ShopMenu.skinCategory and hasUnlockedNewSkin, AdsCenter.Instance and
-    /// MoPubProvider.Instance (kept from an earlier scene) and NoFill.
-    /// </summary>
+    /// <summary>Issue 6, jobs 5-9: skins, challenges, welcome back, between races, special modes.</summary>
     public class GameMetaTests : IDisposable
     {
-        public GameMetaTests() => ResetStatics();
-
         public void Dispose()
         {
-            ResetStatics();
-            Game.Stop();
-        }
-
-        /// <summary>As in a new app process; also on the way out, so the next test class does not inherit them.</summary>
-        static void ResetStatics()
-        {
-            typeof(AdsCenter).GetProperty("Instance").SetValue(null, null);
-            typeof(MoPubProvider).GetProperty("Instance").SetValue(null, null);
             MoPubProvider.NoFill = false;
-            ChallengeManager.CurrentChallenge = null;
-            ChallengeManager.hasChallengeCompletionNotification = false;
-            ShopMenu.hasUnlockedNewSkin = false;
-            typeof(ShopMenu).GetField("skinCategory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Game.Stop();
         }
 
         static GameObject Find(string name) =>

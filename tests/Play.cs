@@ -1,7 +1,15 @@
-using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System;
+using AlreNor.Services.ExternalServices.Ads;
+using AlreNor.Services.ExternalServices.Analytics;
+using AlreNor.Services.GameTools.Csv;
+using AlreNor.Services.MetaGame.CrossPromotion;
+using Challenges;
 using Example;
+using UI.Shop;
 using UnityEngine;
 
 namespace Tests
@@ -15,6 +23,7 @@ namespace Tests
         public static string StartGame(string dataPath = null)
         {
             dataPath ??= NewDataPath();
+            NewProcess();
             Game.Start(dataPath);
             return dataPath;
         }
@@ -27,8 +36,33 @@ namespace Tests
         {
             Game.StartCloud();
             dataPath ??= NewDataPath();
+            NewProcess();
             Host.Reset(dataPath);
             return dataPath;
         }
+
+        /// <summary>
+        /// Each start is a new app process: the game's and the SDK's statics, which Host.Reset does not
+        /// reach, start over (MoPubProvider.NoFill stays: a test sets it before it starts the game).
+        /// </summary>
+        public static void NewProcess()
+        {
+            typeof(AdsCenter).GetProperty("Instance").SetValue(null, null);
+            typeof(MoPubProvider).GetProperty("Instance").SetValue(null, null);
+            typeof(AnalyticsCenter).GetField("_providers", Private).SetValue(null, null);
+            ((IList)typeof(AnalyticsCenter).GetField("_pending", Private).GetValue(null)).Clear();
+            foreach (var name in new[] { "numberOfRetry", "numberOfAttempt", "lastStageCleared", "lastOpenedMenuName" })
+                typeof(GameEvents).GetField(name, Private).SetValue(null, null);
+            typeof(GameEvents).GetField("sessionCount", Private).SetValue(null, 1);
+            ChallengeManager.CurrentChallenge = null;
+            ChallengeManager.hasChallengeCompletionNotification = false;
+            ShopMenu.hasUnlockedNewSkin = false;
+            typeof(ShopMenu).GetField("skinCategory", Private).SetValue(null, null);
+            CrossPromotionController.promotions = null;
+            CrossPromotionManager.CrossPromotionVideoPlayer.Clear();
+            typeof(RandomNames).GetField("_names", Private).SetValue(null, null);
+        }
+
+        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
     }
 }

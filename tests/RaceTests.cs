@@ -22,30 +22,12 @@ namespace Tests
     /// <summary>Issue 6, jobs 1–4: the level, the race, its end and the upgrades, played through the example's race scene.</summary>
     public class RaceTests : IDisposable
     {
-        public RaceTests()
-        {
-            NewProcess();
-            UnityEngine.Random.InitState(7);
-        }
+        public RaceTests() => UnityEngine.Random.InitState(7);
 
         public void Dispose()
         {
-            NewProcess();
-            Game.Stop();
-        }
-
-        /// <summary>
-        /// Statics Host.Reset does not reach, as a new app process has them (also on the way out): no AdsCenter
-        /// (it keeps the provider of the scene that made it), a fill for every ad, no challenge left by an earlier
-        /// test (it would pay into the wallet).
-        /// </summary>
-        static void NewProcess()
-        {
-            typeof(AdsCenter).GetProperty("Instance").SetValue(null, null);
-            typeof(MoPubProvider).GetProperty("Instance").SetValue(null, null);
             MoPubProvider.NoFill = false;
-            Challenges.ChallengeManager.CurrentChallenge = null;
-            Challenges.ChallengeManager.hasChallengeCompletionNotification = false;
+            Game.Stop();
         }
 
         static GameObject Find(string name) => Host.SceneObjects().Where(g => g.activeInHierarchy).First(g => g.name == name || g.name == name + "(Clone)");

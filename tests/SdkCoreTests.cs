@@ -243,7 +243,6 @@ namespace Tests
         public void RandomNames_ThrowUntilTheCloudsNamesAreLoaded()
         {
             Play.StartSdk();
-            typeof(RandomNames).GetField("_names", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Assert.Throws<InvalidOperationException>(() => RandomNames.GetRandomName());
 
             RandomNames.Init(8, TIME_UNIT.Hours);
@@ -269,7 +268,6 @@ namespace Tests
             // The five coins completed the first challenge, seen through the scene loads since.
             Assert.Contains("history CoinCollectx1", before);
 
-            ChallengeManager.CurrentChallenge = null;
             Play.StartGame(path);
 
             Assert.Equal(before, Saved());
