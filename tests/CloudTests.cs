@@ -117,7 +117,7 @@ namespace Tests
         [Fact]
         public void OpeningWithPremiumCostsTheTimeLeftAndIsRefusedWhenShort()
         {
-            List<UserChest> chests = ChestControllerOffline.UnlockClosed(Wood(), 2).UserChests;
+            List<UserChest> chests = ChestControllerOffline.UnlockClosed(Wood(), 2).UserChests.ToList();
             Assert.Contains("Not enough PREMIUM", Rejection(ChestControllerOffline.OpenWithCurrency(chests[0])).Message);
             Assert.Equal(2, ChestControllerOffline.GetMine().UserChests.Count);
 

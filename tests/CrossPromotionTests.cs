@@ -150,6 +150,7 @@ namespace Tests
                 var entry = JsonNode.Parse(File.ReadAllText(file));
                 entry["time"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - (long)(days * 86400000);
                 File.WriteAllText(file, entry.ToJsonString());
+                Play.NewProcess();
                 Assert.Equal(cached, Settle(CrossPromotionController.GetPromotion(CROSSPROMOTION_TYPE.BANNER_728_90)).error == null);
             }
         }

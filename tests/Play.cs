@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System;
+using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.ExternalServices.Ads;
 using AlreNor.Services.ExternalServices.Analytics;
 using AlreNor.Services.GameTools.Csv;
@@ -42,8 +43,8 @@ namespace Tests
         }
 
         /// <summary>
-        /// Each start is a new app process: the game's and the SDK's statics, which Host.Reset does not
-        /// reach, start over (MoPubProvider.NoFill stays: a test sets it before it starts the game).
+        /// Each start is a new app process: the game's and the SDK's statics and the cache's memory, which
+        /// Host.Reset does not reach, start over (MoPubProvider.NoFill stays: a test sets it before it starts the game).
         /// </summary>
         public static void NewProcess()
         {
@@ -61,6 +62,7 @@ namespace Tests
             CrossPromotionController.promotions = null;
             CrossPromotionManager.CrossPromotionVideoPlayer.Clear();
             typeof(RandomNames).GetField("_names", Private).SetValue(null, null);
+            ((IDictionary)typeof(DataCache).GetField("InMemory", Private).GetValue(null)).Clear();
         }
 
         const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;

@@ -17,9 +17,9 @@ namespace AlreNor.Services.DevTools.Cache
 
     /// <summary>
     /// Cached values, each kept with the time it was cached (ms) and an optional lifetime
-    /// (negative: forever); an expired entry reads as missing. An entry is written as JSON to a file
-    /// under persistentDataPath, so it outlives a restart, unless writeOnFiles is false: then the
-    /// object itself is kept in memory for this run, and reads give back that same object.
+    /// (negative: forever); an expired entry reads as missing. The object itself is kept in memory for
+    /// this run, and reads give back that same object; unless writeOnFiles is false, it is also written
+    /// as JSON to a file under persistentDataPath, so it outlives a restart.
     /// </summary>
     public static class DataCache
     {
@@ -101,14 +101,11 @@ namespace AlreNor.Services.DevTools.Cache
                 LifeTime = lifeTime < 0 ? -1 : (long)(lifeTime * Milliseconds(timeUnit))
             };
             string path = PathOf(key);
-            InMemory.Remove(path);
+            InMemory[path] = entry;
             if (File.Exists(path))
                 File.Delete(path);
             if (!writeOnFiles)
-            {
-                InMemory[path] = entry;
                 return;
-            }
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, new JSONObject { { "time", entry.Time }, { "lifetime", entry.LifeTime }, { "value", json } }.ToString());
         }

@@ -87,7 +87,6 @@ namespace AlreNor.Services.MetaGame.Chest
                     var chestSlot = GetMine();
 
                     chest.SetActivatedAt(chest.ActivatedAt - timeToReduceStamp);
-                    chestSlot.UserChests[chestSlot.UserChests.IndexOf(chest)] = chest;
                     chestSlot.Save();
                     return Promise<UserChest>.Resolved(chest);
                 });

@@ -53,19 +53,6 @@ namespace AlreNor.Services.MetaGame.Chest
             return values;
         }
 
-        /// <summary>
-        /// The same owned chest, whichever copy read from the cache, so the slots find it.
-        /// </summary>
-        public override bool Equals(object obj)
-        {
-            return obj is UserChest other && other.UserCategoryProductOwnerShipId == UserCategoryProductOwnerShipId;
-        }
-
-        public override int GetHashCode()
-        {
-            return UserCategoryProductOwnerShipId.GetHashCode();
-        }
-
         #region Activation
 
         public void SetActivatedAt(double time = -1)

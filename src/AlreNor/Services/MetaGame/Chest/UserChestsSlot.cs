@@ -109,7 +109,6 @@ namespace AlreNor.Services.MetaGame.Chest
         public void ActivateOneUserChest(UserChest userChest)
         {
             userChest.SetActivatedAt(-1);
-            UserChests[UserChests.IndexOf(userChest)] = userChest;
             Save();
         }
     }
