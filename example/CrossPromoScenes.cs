@@ -29,13 +29,16 @@ namespace Example
             Host.RegisterScene(HubLandscape, () => Hub(HubLandscape));
         }
 
-        /// <summary>The race scene's part: the manager (a root, awake at once) and, on the canvas, the banner and the hub button.</summary>
+        /// <summary>The race scene's part: the manager (a root, awake at once) and, on the canvas, the banner, the popup and the hub button.</summary>
         public static void AddToRaceScene(GameObject canvas)
         {
             Set<CrossPromotionManager>(Node("CrossPromotionManager", null, typeof(CrossPromotionManager)), "texture", videoTexture,
                 "PreloadTypes", new List<CROSSPROMOTION_TYPE> { CROSSPROMOTION_TYPE.VIDEO_INTERSTITIAL_320_570 }).gameObject.SetActive(true);
             var banner = Ui("CrossPromoBanner", canvas, typeof(Image), typeof(Button), typeof(CrossPromotionBanner));
             Set<CrossPromotionBanner>(banner, "AdsType", CROSSPROMOTION_TYPE.BANNER_728_90, "Image", banner, "Button", banner);
+            var popup = Ui("CrossPromoPopup", canvas, typeof(Image), typeof(Button), typeof(CrossPromotionPopUp));
+            Set<CrossPromotionPopUp>(popup, "AdsType", CROSSPROMOTION_TYPE.POPUP, "Image", popup, "Button", popup,
+                "Panel", Ui("Panel", popup), "CrossButton", Button("CrossButton", popup, "X", () => popup.SetActive(false)));
             var hubButton = Button("HubButton", canvas, "More games", null, typeof(HubAccessBehaviour));
             var hub = Set<HubAccessBehaviour>(hubButton, "Portrait", Set(new SceneField(), "sceneName", HubPortrait),
                 "Landscape", Set(new SceneField(), "sceneName", HubLandscape), "_choosenHub", HUB_CHOOSED.PORTRAIT);

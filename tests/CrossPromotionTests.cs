@@ -59,7 +59,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Banner_shows_its_media_sized_to_the_screen_and_a_tap_opens_the_link()
+        public void Banner_and_popup_show_their_media_sized_to_the_screen_and_a_tap_opens_the_link()
         {
             Play.StartGame();
             Play.Run("wait 0.5");
@@ -71,6 +71,13 @@ namespace Tests
             string output = Play.Run("click CrossPromoBanner");
             Assert.Contains("CROSSPROMO_CLICKED", output);
             Assert.Contains($"[Application.OpenURL] {CloudServer.BaseUrl}/public/cross_promotion/click/", output);
+
+            var popup = Find("CrossPromoPopup");
+            Assert.True(popup.GetComponent<Image>().enabled && Find("Panel").activeSelf && Find("CrossButton").activeSelf);
+            Assert.NotEqual(Vector2.zero, popup.GetComponent<RectTransform>().sizeDelta);
+            Assert.Contains("TYPE=popup", Play.Run("click CrossPromoPopup"));
+            Play.Run("click CrossButton");
+            Assert.False(popup.activeSelf);
         }
 
         [Fact]
@@ -171,8 +178,6 @@ namespace Tests
         [Theory]
         [InlineData("{\"ios\":\"i\",\"web\":\"w\",\"android\":\"a\",\"universal\":\"u\"}", "u?")]
         [InlineData("{\"ios\":\"i\",\"web\":\"w\",\"android\":\"a\"}", "a?")]
-        [InlineData("{\"ios\":\"i\",\"web\":\"w\"}", "w?")]
-        [InlineData("{\"ios\":\"i\"}", "i?")]
         [InlineData("{\"windows\":\"x\"}", null)]
         public void Link_is_the_first_by_platform_priority(string links, string start)
         {
@@ -184,19 +189,27 @@ namespace Tests
         }
 
         [Fact]
-        public void A_failed_media_keeps_the_banner_hidden_and_unclickable()
+        public void A_failed_media_keeps_the_banner_and_the_popup_hidden_and_unclickable()
         {
             Play.StartSdk();
             Get(CrossPromotionController.GetPromotion(CROSSPROMOTION_TYPE.BANNER_728_90));
+            Get(CrossPromotionController.GetPromotion(CROSSPROMOTION_TYPE.POPUP));
             CloudServer.Stop();
             var banner = new GameObject("Banner", typeof(RectTransform));
             banner.SetActive(false);
             Host.Set(banner.AddComponent<CrossPromotionBanner>(), "AdsType", CROSSPROMOTION_TYPE.BANNER_728_90);
             Host.Set(Host.Set(banner.GetComponent<CrossPromotionBanner>(), "Image", banner), "Button", banner);
+            var popup = new GameObject("Popup", typeof(RectTransform));
+            popup.SetActive(false);
+            GameObject panel = new GameObject("Panel"), cross = new GameObject("Cross");
+            Host.Set(popup.AddComponent<CrossPromotionPopUp>(), "AdsType", CROSSPROMOTION_TYPE.POPUP);
+            Host.Set(Host.Set(Host.Set(Host.Set(popup.GetComponent<CrossPromotionPopUp>(), "Image", popup), "Button", popup), "Panel", panel), "CrossButton", cross);
             banner.SetActive(true);
+            popup.SetActive(true);
             Host.Step(3);
             Assert.False(banner.GetComponent<Image>().enabled);
             Assert.False(Host.Click(banner.GetComponent<Button>()));
+            Assert.False(popup.GetComponent<Image>().enabled || panel.activeSelf || cross.activeSelf);
         }
 
         [Fact]

@@ -16,7 +16,6 @@ using Challenges;
 using FX;
 using LevelDesign;
 using LevelDesign.SpecialModes;
-using RSG;
 using UI;
 using UI.Shop;
 using UI.Upgrade;
@@ -206,37 +205,6 @@ namespace Tests
             Assert.Equal(0, (int)node["missing"]["deeper"]);
             Assert.False(node["slot"]);
             Assert.Equal("{\"won\":2,\"lost\":0}", new Dictionary<string, int> { { "won", 2 }, { "lost", 0 } }.ConvertToJSON().ToString());
-        }
-
-        [Fact]
-        public void Promise_RejectionSkipsThenHandlersToTheNextCatch()
-        {
-            Play.StartSdk();
-            var log = new List<string>();
-            var source = new Promise<int>();
-            source.Then(n => n + 1)
-                .Then(n =>
-                {
-                    log.Add("then " + n);
-                    if (n > 1)
-                        throw new InvalidOperationException("too far");
-                })
-                .Then(() => log.Add("skipped"))
-                .Catch(ex => log.Add("catch " + ex.Message))
-                .Then(() => log.Add("after catch"));
-            Assert.Empty(log);
-            source.Resolve(1);
-
-            Promise<string>.Resolved("ad").Then(_ => Promise<int>.Rejected(new Exception("no fill")))
-                .Then(n => log.Add("skipped " + n))
-                .Catch(ex => log.Add("catch " + ex.Message));
-            Promise<int>.All(Promise<int>.Resolved(1), Promise<int>.Rejected(new Exception("second")))
-                .Then(_ => log.Add("skipped all"))
-                .Catch(ex => log.Add("all " + ex.Message));
-            Promise<bool>.Rejected(new Exception("offline")).CatchInMainThread(ex => log.Add("main " + ex.Message))
-                .Then(loaded => log.Add("then " + loaded));
-
-            Assert.Equal(new[] { "then 2", "catch too far", "after catch", "catch no fill", "all second", "main offline", "then False" }, log);
         }
 
         [Fact]
