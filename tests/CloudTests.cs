@@ -4,6 +4,7 @@ using System.Linq;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools;
 using AlreNor.Services.DevTools.Request;
+using AlreNor.Services.GameTools.OfflineShop;
 using AlreNor.Services.GameTools.PatternSpawner;
 using AlreNor.Services.GamingCloud;
 using AlreNor.Services.GamingCloud.WorkspaceSettings;
@@ -87,6 +88,31 @@ namespace Tests
             Assert.Contains("levels value: 5", text);
             Assert.Contains("shop: 6 cells, owned default blue, selected default", text);
             Assert.Contains("blue cell clicked: 6 cells, owned default blue, selected blue, activated blue", text);
+
+            var shop = UnityEngine.Object.FindObjectOfType<SkinShop>();
+            Result(UnityEngine.Object.FindObjectOfType<AchievementManager>().SendAchievement("levels", 30));
+            for (int video = 0; video < 3; video++)
+                Result(shop.GetSkinWithId("neon").MarkRewardedWatched());
+            Assert.Equal((30, 3), (shop.GetSkinWithId("gold").GetThresholdUserValue(), shop.GetSkinWithId("neon").GetThresholdUserValue()));
+            Assert.True(shop.GetSkinWithId("neon").product.IsOwned);
+        }
+
+        [Fact]
+        public void OfflineChestsKeepTheirStateAcrossARestartOfTheApp()
+        {
+            string device = UnityEngine.Application.persistentDataPath;
+            ChestControllerOffline.UnlockClosed(Wood(), 2);
+            Play.StartSdk(device);
+            ChestControllerOffline.ActivateOne(ChestControllerOffline.GetMine().UserChests[0]);
+            Play.StartSdk(device);
+            UserChest chest = ChestControllerOffline.GetMine().UserChests[0];
+            Assert.True(chest.IsActivated);
+            Result(ChestControllerOffline.AccelerateOne(chest));
+            Result(ChestControllerOffline.AccelerateOne(chest));
+            Result(ChestControllerOffline.ClaimOne(chest));
+            Assert.Single(ChestControllerOffline.GetMine().UserChests);
+            Play.StartSdk(device);
+            Assert.False(Assert.Single(ChestControllerOffline.GetMine().UserChests).IsActivated);
         }
 
         [Fact]
@@ -142,6 +168,8 @@ namespace Tests
             Assert.Equal(200, Balance(CURRENCY.COINS));
             Assert.Contains("Not enough COINS", Rejection(ChestControllerOffline.Buy(Wood(), CURRENCY.COINS)).Message);
             Assert.Equal(200, Balance(CURRENCY.COINS));
+            Assert.Equal(0, Balance(CURRENCY.PREMIUM));
+            Assert.Contains("IAP", Rejection(ChestControllerOffline.Buy(Wood(), CURRENCY.IAP)).Message);
             Assert.Equal(0, Balance(CURRENCY.PREMIUM));
             Assert.Equal(0, Result(MoneyController.Pay(CURRENCY.COINS, 200)).Get(CURRENCY.COINS));
         }
@@ -230,8 +258,11 @@ namespace Tests
             UserChest chest = Assert.Single(Result(ChestControllerOnline.GetMine()));
             AlreNorError early = Assert.IsType<AlreNorError>(Rejection(ChestControllerOnline.ClaimOne(chest)));
             Assert.Equal((ERROR_STATUS.BAD_REQUEST, "Chest activation time not over"), (early.Status, early.Message));
-            Result(ChestControllerOnline.OpenOne(chest));
-            Assert.Equal(ERROR_STATUS.NOT_FOUND, Assert.IsType<AlreNorError>(Rejection(ChestControllerOnline.OpenOne(chest))).Status);
+            Result(ChestControllerOnline.ActivateOne(chest));
+            Result(ChestControllerOnline.AccelerateOne(chest, "token"));
+            Result(ChestControllerOnline.AccelerateOne(chest, "token"));
+            Result(ChestControllerOnline.ClaimOne(chest));
+            Assert.Equal(ERROR_STATUS.NOT_FOUND, Assert.IsType<AlreNorError>(Rejection(ChestControllerOnline.ClaimOne(chest))).Status);
         }
 
         [Fact]

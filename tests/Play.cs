@@ -7,6 +7,7 @@ using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.ExternalServices.Ads;
 using AlreNor.Services.ExternalServices.Analytics;
 using AlreNor.Services.GameTools.Csv;
+using AlreNor.Services.MetaGame.Achievements;
 using AlreNor.Services.MetaGame.CrossPromotion;
 using Challenges;
 using Example;
@@ -63,6 +64,7 @@ namespace Tests
             CrossPromotionManager.CrossPromotionVideoPlayer.Clear();
             typeof(RandomNames).GetField("_names", Private).SetValue(null, null);
             ((IDictionary)typeof(DataCache).GetField("InMemory", Private).GetValue(null)).Clear();
+            typeof(AchievementsController).GetField("_catalogue", Private).SetValue(null, null);
         }
 
         const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;

@@ -17,7 +17,8 @@ namespace AlreNor.Services.DevTools
     /// Posts data to a route of the cloud (CloudSettings.BaseUrl, with the app's slug in the
     /// App-Slug header), takes the answer's root key (the whole answer when null), builds the models
     /// from it and caches that node under the cache key for cacheTimeSpan timeUnits (negative:
-    /// forever). A cached node of the same route and data is used instead of the request unless forceReset.
+    /// forever). For a read (a "/get" route), a cached node of the same route and data is used instead of
+    /// the request unless forceReset; a call that changes the cloud's state always reaches it.
     /// writeOnFiles keeps the cache entry on disk, and with a file name a copy of the node under
     /// persistentDataPath. The request runs synchronously. adminUse, isBackgroundCall and
     /// needSDKInitialized change nothing here: this build has no admin session, loading screen or
@@ -65,10 +66,11 @@ namespace AlreNor.Services.DevTools
 
         private static IPromise<JSONNode> Load(string route, string rootKey, JSONObject data, string cacheKey, bool writeOnFiles, string fileName, bool forceReset, Dictionary<string, string> headers, double cacheTimeSpan, TIME_UNIT timeUnit)
         {
-            // The cache holds any JSON value through its System.Text.Json form. A cached node stands
-            // for the route and data that gave it: another route or data under the same key (the chests'
-            // get, activate, buy, another chest...) reaches the cloud.
-            bool fromCache = cacheKey != null && !forceReset && DataCache.GetValue<string>(cacheKey + "_ROUTE") == route + data;
+            // The cache holds any JSON value through its System.Text.Json form. Only reads (a route with a
+            // "/get" part) are answered from it, and a cached node stands for the route and data that gave
+            // it: another route or data under the same key reaches the cloud, and so does every call that
+            // changes the cloud's state (the chests' activate, claim, open, buy...), each time.
+            bool fromCache = cacheKey != null && !forceReset && route.Contains("/get") && DataCache.GetValue<string>(cacheKey + "_ROUTE") == route + data;
             JsonNode cached = fromCache ? DataCache.GetValue<JsonNode>(cacheKey) : null;
             if (cached != null)
                 return Promise<JSONNode>.Resolved(JSONNode.Parse(cached.ToJsonString()));

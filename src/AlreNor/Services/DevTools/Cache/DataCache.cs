@@ -18,7 +18,8 @@ namespace AlreNor.Services.DevTools.Cache
     /// <summary>
     /// Cached values, each kept with the time it was cached (ms) and an optional lifetime
     /// (negative: forever); an expired entry reads as missing. The object itself is kept in memory for
-    /// this run, and reads give back that same object; unless writeOnFiles is false, it is also written
+    /// this run (an entry read from disk too, with the object its first read builds), and reads give
+    /// back that same object; unless writeOnFiles is false, it is also written
     /// as JSON to a file under persistentDataPath, so it outlives a restart.
     /// </summary>
     public static class DataCache
@@ -60,6 +61,7 @@ namespace AlreNor.Services.DevTools.Cache
                 return value;
             T item = new T();
             item.Init(entry.Json.AsObject);
+            entry.Value = item;
             return item;
         }
 
@@ -68,7 +70,9 @@ namespace AlreNor.Services.DevTools.Cache
             Entry entry = Read(key);
             if (entry == null)
                 return defaultValue;
-            return entry.Value is T value ? value : JsonSerializer.Deserialize<T>(entry.Json.ToString(), Options);
+            if (!(entry.Value is T value))
+                entry.Value = value = JsonSerializer.Deserialize<T>(entry.Json.ToString(), Options);
+            return value;
         }
 
         public static void CacheJSONObject(string key, JSONObject value, double lifeTime = -1, TIME_UNIT timeUnit = TIME_UNIT.Seconds, bool writeOnFiles = true)
@@ -116,7 +120,7 @@ namespace AlreNor.Services.DevTools.Cache
             if (!InMemory.TryGetValue(path, out Entry entry) && File.Exists(path))
             {
                 JSONNode stored = JSONNode.Parse(File.ReadAllText(path));
-                entry = new Entry { Json = stored["value"], Time = stored["time"], LifeTime = stored["lifetime"] };
+                entry = InMemory[path] = new Entry { Json = stored["value"], Time = stored["time"], LifeTime = stored["lifetime"] };
             }
             if (entry == null || entry.LifeTime >= 0 && GetTimeStamp() - entry.Time > entry.LifeTime)
                 return null;

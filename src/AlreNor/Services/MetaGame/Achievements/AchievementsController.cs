@@ -18,13 +18,18 @@ namespace AlreNor.Services.MetaGame.Achievements
     {
         private const string CACHE_KEY = "ACHIEVEMENTS_USER";
 
+        /// <summary>The one catalogue of this run, with the player's values; value changes update it.</summary>
+        private static AchievementsCatalogue _catalogue;
+
         public static IPromise<AchievementsCatalogue> GetAll()
         {
+            if (_catalogue != null)
+                return Promise<AchievementsCatalogue>.Resolved(_catalogue);
             return AchievementsRequest.GetCatalogue().Then(catalogue =>
             {
                 JSONNode values = Load()["values"];
                 catalogue.Achievements.ForEach(a => a.UserValue = values[a.Id]);
-                return catalogue;
+                return _catalogue = catalogue;
             });
         }
 

@@ -18,9 +18,14 @@ namespace AlreNor.Services.MetaGame.Money
             return DataCache.GetOne<Wallet>(CACHE_KEY) ?? new Wallet();
         }
 
-        /// <summary>Takes amount from the wallet; rejects, taking nothing, when the balance is short.</summary>
+        /// <summary>
+        /// Takes amount from the wallet; rejects, taking nothing, when the balance is short, and always in
+        /// CURRENCY.IAP: no app store runs here, so a store payment is unpaid.
+        /// </summary>
         public static IPromise<Wallet> Pay(CURRENCY currency, int amount)
         {
+            if (currency == CURRENCY.IAP)
+                return Promise<Wallet>.Rejected(new AlreNorError(ERROR_STATUS.BAD_REQUEST, "IAP is not actived: " + amount + " unpaid"));
             Wallet wallet = GetWallet();
             if (wallet.Get(currency) < amount)
                 return Promise<Wallet>.Rejected(new AlreNorError(ERROR_STATUS.BAD_REQUEST, "Not enough " + currency + " to pay " + amount));
