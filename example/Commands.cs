@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using AlreNor.Services.CustomUserData;
+using AlreNor.Services.ExternalServices.Ads;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -71,11 +72,21 @@ namespace Example
                     Host.Step();
                     break;
                 case "away":
-                    // The app closed that many hours: the saved collection time moves back, and the race scene starts again.
+                    // The app goes to the background that many hours: it loses focus and pauses, the saved collection
+                    // time moves back, it resumes and gets focus again, and the race scene starts again.
+                    Host.SetFocus(false);
+                    Host.SetPause(true);
                     DataSave.Set("LastCollectedTime", DataSave.Get("LastCollectedTime", DateTime.Now).AddHours(-Number(args[1])));
+                    Host.SetPause(false);
+                    Host.SetFocus(true);
                     SceneManager.LoadScene(0);
                     Host.Step();
                     break;
+                case "nofill":
+                    // The ad network has no ad to give until "nofill off".
+                    MoPubProvider.NoFill = args.Length < 2 || args[1] != "off";
+                    Console.WriteLine(MoPubProvider.NoFill ? "ads: no fill" : "ads: filled");
+                    return;
                 case "screen":
                     foreach (var go in Host.SceneObjects())
                     {

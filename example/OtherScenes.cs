@@ -18,6 +18,9 @@ namespace Example
         /// <summary>"Progression": the four-race block, the coming special mode and its roulette, and back to a race.</summary>
         public static void Progression()
         {
+            var camera = Node("Main Camera", null, typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.SetActive(true);
             var root = Node("Progression", null, typeof(RectTransform), typeof(Canvas));
             var step = Ui("MetaGameProgression", root, typeof(Animator), typeof(MetaGameProgression));
             var progression = step.GetComponent<MetaGameProgression>();
@@ -25,7 +28,9 @@ namespace Example
             Set<RaceLeftDisplay>(Label("RacesLeft", step, "", typeof(RaceLeftDisplay)), "prefix", "", "suffix", "");
             Set<RaceDisplay>(Label("RaceWord", step, "", typeof(RaceDisplay)), "prefix", "", "suffix", "");
             Label("NextSpecial", step, "", typeof(SpecialRaceName));
-            Button("SpinButton", step, "Spin", progression.SpinRoulette);
+            // Spin runs once per scene: the button also hides itself, as set in the inspector.
+            var spin = Button("SpinButton", step, "Spin", progression.SpinRoulette);
+            spin.GetComponent<Button>().onClick.AddListener(() => spin.SetActive(false));
             Button("ContinueButton", step, "Next race", progression.GoToGameScene);
 
             var roulette = Ui("Roulette", root, typeof(Animator), typeof(Roulette));

@@ -93,6 +93,21 @@ namespace Tests
             Assert.Equal(new Color(1, 0, 0), Snowboarder.Player().GetComponentInChildren<SkinnedMeshRenderer>().material.color);
         }
 
+        [Fact]
+        public void A_won_special_race_unlocks_the_next_skin_and_the_tab_swaps_between_the_two()
+        {
+            Play.StartGame();
+            Level(3);
+            Play.Run("click StartButton", "wait 0.5", "touch Player Obstacle", "wait 1", "click ContinueButton", "wait 0.6");
+            Assert.Equal("default", ShopMenu.CurrentSkin);
+            Play.Run("click StartButton", "wait 2", "touch Player FinishLine", "wait 3", "click CollectButton", "wait 0.5", "click \"Next race\"", "wait 0.6");
+            Assert.Equal("red", ShopMenu.CurrentSkin);
+            Assert.Contains("ShopBadge: !", Play.Run("screen"));
+            Assert.Contains("clicked", Play.Run("click ShopTab", "wait 1", "click Classic"));
+            Assert.Equal("default", ShopMenu.CurrentSkin);
+            Assert.Contains("skin played red", Play.Run("click \"Red Flame\"", "click UpgradeTab", "wait 1", "click StartButton"));
+        }
+
         // Job 6
         [Fact]
         public void First_challenge_is_the_coin_one_its_completion_pops_up_and_the_next_pays_the_earning_price()
@@ -202,6 +217,7 @@ namespace Tests
             Play.StartGame();
             Assert.DoesNotContain("WelcomeBack", Play.Run("wait 0.6", "screen"));
             string screen = Play.Run("away 3", "wait 0.5", "screen");
+            Assert.Contains("session time", screen);
             Assert.Contains("WelcomeBackAmount: $60", screen);
             Assert.Contains("DoublePrice: $120", screen);
             Play.Run("click WelcomeBackDoubleButton", "wait 0.5");
@@ -225,8 +241,7 @@ namespace Tests
         public void A_failed_ad_still_pays_the_base_reward()
         {
             Play.StartGame();
-            Play.Run("away 2", "wait 0.5");
-            MoPubProvider.NoFill = true;
+            Play.Run("away 2", "wait 0.5", "nofill");
             Play.Run("click WelcomeBackDoubleButton", "wait 0.5");
             Assert.Equal(40, Money);
             Assert.DoesNotContain("WelcomeBack", Play.Run("screen"));
@@ -264,6 +279,7 @@ namespace Tests
             var roulette = Find<Animator>("Roulette");
             Play.Run("click SpinButton", "press 0 0", "release", "wait 0.1");
             Assert.True(roulette.GetCurrentAnimatorStateInfo(0).IsName("End"));
+            Assert.Contains("SpinButton is not clickable", Play.Run("click SpinButton"));
         }
 
         // Job 9

@@ -1,8 +1,8 @@
 // Stand-in for the MoPub ad network behind the SDK's IAdsProvider: a component placed in the scene
 // (MoPubProvider.Instance). It loads and shows ads at once, gives a fresh reward token for a shown
 // rewarded ad, raises the AdsCenter.Notif_* events, keeps the consent in PlayerPrefs and throws
-// InactivePlatformException while the platform's MoPubPlateformIds is not active. A test sets
-// MoPubProvider.NoFill to make every load answer "no fill".
+// InactivePlatformException while the platform's MoPubPlateformIds is not active. A test, or the
+// example's `nofill` command, sets MoPubProvider.NoFill to make every load answer "no fill".
 using System;
 using AlreNor.Services.DevTools.EventListener;
 using AlreNor.Services.ExternalServices.Analytics;
@@ -16,7 +16,7 @@ namespace AlreNor.Services.ExternalServices.Ads
         public static MoPubProvider Instance { get; private set; }
 
         /// <summary>
-        /// Set only by a test: while true, every load answers "no fill".
+        /// Set only by a test or the example's `nofill` command: while true, every load answers "no fill".
         /// </summary>
         public static bool NoFill;
 

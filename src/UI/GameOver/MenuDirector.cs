@@ -1,6 +1,10 @@
+using System.Linq;
 using AlreNor.Services.DevTools.EventListener;
+using AlreNor.Services.MetaGame.Shop;
 using Gameplay;
+using LevelDesign;
 using UI.InGame;
+using UI.Shop;
 using UI.Upgrade;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,7 +14,7 @@ namespace UI.GameOver
     /// <summary>
     /// Ends the race on the first "victory": shows FinishLineMenu with the player's rank after a
     /// win or FallMenu after a loss, hands the earning to the displays and collect buttons, and
-    /// sends the camera's picture as "screenshot".
+    /// sends the camera's picture as "screenshot". A won special race unlocks the next skin.
     /// </summary>
     public class MenuDirector : MonoBehaviour
     {
@@ -25,9 +29,12 @@ namespace UI.GameOver
         [SerializeField] private CollectButton[] skipButtons;
         [SerializeField] private CollectButton[] lootBoxButtons;
         private bool isGameOver;
+        private bool isSpecialRace;
 
         private void Awake()
         {
+            // Read before any "victory", since LevelBuilder's own handler moves the level index on.
+            isSpecialRace = LevelBuilder.IsSpecialLevel;
             EventListenerCenter.Default.SubscribeUntilDestroy<bool>("victory", gameObject, GameOver);
         }
 
@@ -47,9 +54,25 @@ namespace UI.GameOver
             foreach (var button in continueButtons) button.SetupAsContinue();
             foreach (var button in skipButtons) button.SetupAsSkip();
             foreach (var button in lootBoxButtons) button.SetupAsOpenLootBox();
+            if (isVictory && isSpecialRace) UnlockNextSkin();
 
             // Raised after the menu is shown, so the PhotoScreen inside it is awake to hear it.
             EventListenerCenter.Default.Trigger("screenshot", TakePicture());
+        }
+
+        /// <summary>
+        /// The special race's prize: the first skin, in the catalogue's order, that the player does
+        /// not own yet (none left: nothing).
+        /// </summary>
+        private static void UnlockNextSkin()
+        {
+            ShopController.GetCategory("skin").Done(category =>
+            {
+                var skin = category.GetOrderedProducts().FirstOrDefault(p => !p.IsOwned);
+                if (skin == null) return;
+                ShopMenu.UnlockSkin(skin.ProductId);
+                ShopMenu.hasUnlockedNewSkin = true;
+            });
         }
 
         private static RenderTexture TakePicture()
