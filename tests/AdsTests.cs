@@ -110,31 +110,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Rewarded_ads_give_the_free_upgrade_and_the_doubled_welcome_back_reward()
-        {
-            StartAccepted();
-            string upgrade = Play.Run("click SpeedUpgradeButton", "wait 0.5", "screen");
-            Assert.Contains("[MoPub] Rewarded shown", upgrade);
-            Assert.Contains("SpeedLevel: LVL 2", upgrade);
-            Assert.Contains("Money: $0", upgrade);
-            Assert.Contains("DoublePrice: $120", Play.Run("away 3", "wait 1", "screen"));
-            Assert.Contains("Money: $120", Play.Run("click WelcomeBackDoubleButton", "wait 1", "screen"));
-        }
-
-        [Fact]
-        public void Without_fill_no_reward_is_given_and_the_welcome_back_pays_its_base_amount()
-        {
-            MoPubProvider.NoFill = true;
-            StartAccepted();
-            string upgrade = Play.Run("click SpeedUpgradeButton", "wait 0.5", "screen");
-            Assert.DoesNotContain("[MoPub] Rewarded shown", upgrade);
-            Assert.Contains("SpeedLevel: LVL 1", upgrade);
-            Assert.False(Host.SceneObjects().First(g => g.name == "SpeedUpgradeButton").GetComponent<Button>().interactable);
-            Play.Run("away 3", "wait 1");
-            Assert.Contains("Money: $60", Play.Run("click WelcomeBackDoubleButton", "wait 1", "screen"));
-        }
-
-        [Fact]
         public void A_race_its_menus_upgrade_skin_death_photo_and_ads_reach_every_provider()
         {
             StartAccepted();

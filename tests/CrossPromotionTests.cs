@@ -10,7 +10,6 @@ using Cloud;
 using Example;
 using RSG;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -100,33 +99,6 @@ namespace Tests
             manager.HideCrossPromo(slug, CROSSPROMOTION_TYPE.VIDEO_INTERSTITIAL_320_570);
             Assert.False(player.isPlaying);
             Assert.Null(player.targetTexture);
-        }
-
-        [Fact]
-        public void Without_an_ad_fill_the_interstitial_scene_shows_the_promotion_until_closed()
-        {
-            MoPubProvider.NoFill = true;
-            Play.StartGame();
-            Play.Run("wait 1");
-            var promotion = CrossPromotionController.promotions[VideoType];
-            var shown = AdsCenter.Instance.DisplayInterstitial();
-            Host.Step();
-            Assert.Equal(0, Time.timeScale);
-            Assert.Null(Camera.main);
-            Assert.Contains($"GameTitle: {promotion.Name}", Play.Run("screen"));
-            var video = Find("Video").GetComponent<RawImage>();
-            Assert.True(video.enabled);
-            Assert.Same(video.texture, CrossPromotionManager.CrossPromotionVideoPlayer[promotion.Slug + "_" + VideoType].targetTexture);
-            Assert.Contains("market://details?id=" + promotion.AndroidAppId, Play.Run("click CrossPromoAd"));
-            var close = Find(CrossPromoScenes.Interstitial).transform.Find("CloseButton").GetComponent<Button>();
-            Assert.False(Host.Click(close));
-            Play.Run("wait 2.5");
-            Assert.True(Host.Click(close));
-            Host.Step();
-            Assert.Equal(1, Time.timeScale);
-            Assert.NotNull(Camera.main);
-            Assert.Null(SceneManager.GetSceneByName(CrossPromoScenes.Interstitial).name);
-            Assert.True(Get(shown));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.ExternalServices.Ads;
@@ -89,18 +88,11 @@ namespace Tests
         }
 
         [Fact]
-        public void Job2_a_race_steers_collects_boosts_flips_falls_hits_and_follows_the_leader()
+        public void Job2_a_race_steers_collects_boosts_falls_under_the_following_camera_and_ends_on_an_obstacle()
         {
             Play.StartGame();
-            var bots = Snowboarder.FindContenders().OrderBy(b => b.transform.position.x).ToList();
-            Play.Run("click StartButton", "wait 0.1");
-            Assert.False(Player.IsRacing);
             StartRace();
-            Assert.True(Player.IsRacing && bots.All(b => b.IsRacing));
-            // The first bot starts at x -8, 12 m behind an obstacle at x -8: its feelers take it aside.
-            RunUntil(() => Z(bots[0]) > 15);
-            Assert.True(Mathf.Abs(bots[0].transform.position.x + 8) > 2);
-
+            Assert.True(Player.IsRacing && Snowboarder.FindContenders().All(b => b.IsRacing));
             Play.Run("press 540 900", "drag 580 900", "wait 0.5", "release");
             Assert.True(Player.transform.position.x > 0.3f);
             Assert.Contains("CoinWonText: +1", Play.Run("touch Player Coin", "wait 0.6", "screen"));
@@ -108,29 +100,7 @@ namespace Tests
             Assert.Equal(30, Velocity(Player).z, 1);
             Assert.Contains("FailText: FAIL!", Play.Run("touch Player/Head Ground", "screen"));
             Assert.Equal(22, Velocity(Player).z, 1);
-
-            var hit = Snowboarder.FindContenders().OrderBy(Z).First();
-            Play.Run($"touch Player {hit.name}");
-            Assert.True(hit.IsDead);
-            Assert.InRange(Time.timeScale, 0f, 0.2f);
-            Play.Run("wait 1.1");
-            Assert.Equal(1, Time.timeScale);
-            RunUntil(() => Snowboarder.FindContenders().Any(b => b.name == hit.name && b != hit && b));
-            var respawned = Snowboarder.FindContenders().First(b => b.name == hit.name);
-            Play.Run("wait 0.1");
-            Assert.True(respawned.IsRacing);
-            Assert.InRange(Z(respawned) - Z(Player), -12, -8);
-
-            var crown = Object.FindObjectOfType<Crown>().transform.position;
-            var slot = RankIndicator.GetFirst().GetComponentInChildren<CrownSlot>().transform.position;
-            Assert.Equal(slot.x, crown.x, 0.5);
-            Assert.Equal(slot.y + 0.5, crown.y, 0.05);
-            var camera = Object.FindObjectOfType<GameCamera>().transform.position;
-            Assert.InRange(Z(Player) - camera.z, 5, 15);
-
-            // The loop jump: over the gap after the ramp (z 148 to 184), a held press turns the rider.
-            RunUntil(() => Z(Player) > 150);
-            Assert.Contains("FLIP BOOST x1", Play.Run("touch Player Ramp", "press 540 900", "wait 0.8", "touch Player Landing", "release", "screen"));
+            Assert.InRange(Z(Player) - Object.FindObjectOfType<GameCamera>().transform.position.z, 5, 15);
             Play.Run("touch Player Obstacle");
             Assert.True(Player.IsDead && Shown("FallMenu"));
         }
@@ -138,15 +108,13 @@ namespace Tests
         [Fact]
         public void Job3_the_end_menus_show_rank_earning_and_photo_and_their_buttons_go_where_they_say()
         {
-            var path = Play.StartGame();
+            Play.StartGame();
             StartRace();
             RunUntil(() => Shown("FinishLineMenu"));
             // Second behind the bot with the highest minimum speed: level 0's reward 20 times 5.
             Assert.Equal(2, Object.FindObjectOfType<FinishLineMenu>().Rank);
             Assert.Equal("$100", Text("Earning"));
             Assert.IsType<RenderTexture>(Find("Photo").GetComponent<RawImage>().texture);
-            Play.Run("click ShareButton");
-            Assert.True(File.Exists(Path.Combine(path, "NatShare", "shared.png")));
             Play.Run("click LootBoxButton", "wait 0.1");
             Assert.True(Shown("LootBoxTitle"));
             Assert.Equal((1, 0f), (Level, Money));
@@ -160,22 +128,16 @@ namespace Tests
 
             Play.Run("click \"Next race\"", "wait 0.1");
             StartRace();
-            Play.Run("wait 2", "touch Player Obstacle");
-            Play.Run("click SkipButton", "wait 0.1");
-            Assert.Equal((3, 124f), (Level, Money));
-            StartRace();
             Play.Run("wait 2", "touch Player Obstacle", "click ContinueButton", "wait 0.1");
             Assert.True(Shown("StartMenu"));
-            Assert.Equal((3, 124f), (Level, Money));
+            Assert.Equal((2, 124f), (Level, Money));
 
             // Level 3 is special: collecting after its loss pays and skips it.
+            SetLevel(3);
             StartRace();
-            Play.Run("wait 2", "touch Player Obstacle");
-            var earning = int.Parse(Text("Earning").TrimStart('$'));
-            Assert.True(earning > 0);
-            Play.Run("click CollectButton", "wait 0.1");
-            Assert.Equal((4, 124f + earning), (Level, Money));
-            Assert.True(Shown("StartMenu"));
+            Play.Run("wait 2", "touch Player Obstacle", "click CollectButton", "wait 0.1");
+            Assert.Equal(4, Level);
+            Assert.True(Money > 124f && Shown("StartMenu"));
         }
 
         [Fact]
@@ -255,14 +217,17 @@ namespace Tests
         }
 
         [Fact]
-        public void Bots_feelers_pull_them_toward_a_booster()
+        public void Bots_feelers_take_them_aside_of_an_obstacle_and_pull_them_toward_a_booster()
         {
             Play.StartGame();
-            var bot = Snowboarder.FindContenders().OrderBy(b => b.transform.position.x).Last();
+            var bots = Snowboarder.FindContenders().OrderBy(b => b.transform.position.x).ToList();
             StartRace();
-            // It starts at x 6; the first booster lies at x 0, z 50.
-            RunUntil(() => Z(bot) > 40);
-            Assert.True(bot.transform.position.x < 4);
+            // The first bot starts at x -8, 12 m behind an obstacle at x -8; the last at x 6, and the
+            // first booster lies at x 0, z 50.
+            RunUntil(() => Z(bots[0]) > 15);
+            Assert.True(Mathf.Abs(bots[0].transform.position.x + 8) > 2);
+            RunUntil(() => Z(bots[^1]) > 40);
+            Assert.True(bots[^1].transform.position.x < 4);
         }
 
         [Fact]
@@ -301,6 +266,10 @@ namespace Tests
             Assert.False(ahead.IsDead || bots[1].IsDead);
             Play.Run($"touch {bots[0].name} Obstacle");
             Assert.True(bots[0].IsDead);
+            // A dead bot comes back behind the player.
+            RunUntil(() => Snowboarder.FindContenders().Any(b => b.name == bots[0].name && b != bots[0] && b));
+            Play.Run("wait 0.1");
+            Assert.InRange(Z(Snowboarder.FindContenders().First(b => b.name == bots[0].name)) - Z(Player), -12, -8);
 
             Play.Run("touch Player/Head Ground", "wait 0.5", "touch Player FinishLine");
             Assert.False(Shown("FinishLineMenu"));

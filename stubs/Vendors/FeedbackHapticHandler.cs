@@ -1,3 +1,4 @@
+// Stand-in for the device's haptic feedback plugin: Trigger prints the pattern it would play.
 using UnityEngine;
 
 namespace AlreNor.Services.GameTools.FeedbackHaptic

@@ -1,3 +1,4 @@
+// Stand-in for the device's native in-app review prompt: RequestReview prints that it was asked.
 using UnityEngine;
 
 namespace AlreNor.Services.MetaGame.Rating
