@@ -160,7 +160,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex;
         internal override Bounds LocalBounds => sharedMesh == null ? default : sharedMesh.bounds;
     }
 

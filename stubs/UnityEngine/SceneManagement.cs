@@ -52,8 +52,6 @@ namespace UnityEngine.SceneManagement
             loaded[DontDestroyHandle] = "DontDestroyOnLoad";
         }
 
-        public static Scene GetActiveScene() => new Scene(activeHandle);
-
         public static Scene GetSceneByName(string name)
         {
             foreach (var pair in loaded)

@@ -29,7 +29,6 @@ namespace AlreNor.Services.ExternalServices.Ads
 
         public bool IsInterstitialReady { get; private set; }
         public bool IsRewardedReady { get; private set; }
-        public bool IsBannerShown { get; private set; }
 
         /// <summary>
         /// Placed on its own root object. The first provider lives on across scene loads, since
@@ -124,13 +123,11 @@ namespace AlreNor.Services.ExternalServices.Ads
         {
             CheckPlatform();
             Debug.Log("[MoPub] Banner shown " + Platform.bannerType + " " + Platform.bannerPosition);
-            IsBannerShown = true;
         }
 
         public void HideBanner()
         {
             Debug.Log("[MoPub] Banner hidden");
-            IsBannerShown = false;
         }
 
         /// <summary>
