@@ -220,6 +220,16 @@ namespace Tests
             new GameObject("MoPub").AddComponent<MoPubProvider>();
             Assert.Throws<InactivePlatformException>(() => AdsCenter.Init());
             Assert.Null(AdsCenter.Instance);
+
+            // The platform goes inactive once the SDK is up, so both first loads fail: Init rejects.
+            var ids = new MoPubPlateformIds();
+            Host.Set(ids, "isActive", true);
+            Host.Set(MoPubProvider.Instance, "androidIds", ids);
+            error = null;
+            AdsCenter.Init().Catch(e => error = e);
+            Host.Set(ids, "isActive", false);
+            for (int i = 0; i < 30 && error == null; i++) Host.Step();
+            Assert.IsType<InactivePlatformException>(error);
         }
 
         [Fact]
@@ -238,6 +248,7 @@ namespace Tests
                 GameEvents.EndGame(COMPLETION_STATUS.COMPLETED, 100, null);
                 ShopEvents.ResourcesEarned("coins", 50, "race", "reward");
                 ShopEvents.ResourcesSpent("coins", 30.5f, "upgrade", "Speed");
+                GameEvents.AchievementUnlocked("runner", 5);
             });
             foreach (var line in new[]
                      {
@@ -248,6 +259,7 @@ namespace Tests
                          "[GameAnalytics] Resource Source coins amount=50 itemType=race itemId=reward",
                          "[GameAnalytics] Resource Sink coins amount=30.5 itemType=upgrade itemId=Speed",
                          "[Facebook] LogAppEvent resources spent valueToSum=none {name=coins, amount=30.5, itemType=upgrade, itemId=Speed}",
+                         "[Facebook] LogAppEvent achievement unlocked valueToSum=5 {name=runner}", "[GameAnalytics] Design achievement unlocked value=5",
                      })
                 Assert.Contains(line, output);
             Assert.Equal(1, Count(output, "facebook only"));
@@ -287,6 +299,12 @@ namespace Tests
             Assert.Contains("[Facebook] LogAppEvent game attempt valueToSum=2 {mode=stage, level=1}", second);
             var saved = DataCache.GetJSONObject("EVENTS_CACHEKEY");
             Assert.Equal((2, 0, 2), (saved["numberOfRetries"]["stage0"].AsInt, saved["lastStageCleared"]["stage"].AsInt, saved["sessionCount"].AsInt));
+
+            // A session that ends no game keeps the counters.
+            Play.StartSdk(path);
+            GameEvents.OpenMenu("shop");
+            Play.StartSdk(path);
+            Assert.Contains("game attempt valueToSum=3 {mode=stage, level=1}", Capture(() => Game(1, COMPLETION_STATUS.FAILED)));
         }
 
         [Fact]

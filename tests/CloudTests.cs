@@ -95,6 +95,15 @@ namespace Tests
                 Result(shop.GetSkinWithId("neon").MarkRewardedWatched());
             Assert.Equal((30, 3), (shop.GetSkinWithId("gold").GetThresholdUserValue(), shop.GetSkinWithId("neon").GetThresholdUserValue()));
             Assert.True(shop.GetSkinWithId("neon").product.IsOwned);
+
+            // A skin without its asset is refused; a tap while no skin is selected yet is handled.
+            shop.SkinScriptables.RemoveAll(asset => asset.name == "gold");
+            var gold = new RiderSkin();
+            gold.Instantiate(shop.GetSkinWithId("gold").product);
+            Assert.Contains("Scriptable not ready", Rejection(gold.Select()).Message);
+            UnityEngine.Host.Set(shop, "selected", null);
+            shop.GetSkinWithId("neon").cell.Select();
+            Assert.Equal("neon", shop.selected.name);
         }
 
         [Fact]
@@ -172,6 +181,13 @@ namespace Tests
             Assert.Contains("IAP", Rejection(ChestControllerOffline.Buy(Wood(), CURRENCY.IAP)).Message);
             Assert.Equal(0, Balance(CURRENCY.PREMIUM));
             Assert.Equal(0, Result(MoneyController.Pay(CURRENCY.COINS, 200)).Get(CURRENCY.COINS));
+
+            // Two chests cost twice the price; an opened chest rebuilds from its JSON.
+            Result(ShopController.UnlockShopProduct("coins", "coins_small", 4));
+            Assert.Contains("Not enough COINS", Rejection(ChestControllerOffline.Buy(Wood(), CURRENCY.COINS, 2)).Message);
+            OpenChest open = Assert.Single(Result(ChestControllerOffline.Buy(Wood(), CURRENCY.COINS)));
+            var copy = new OpenChest(open.ToJSON(), open.Category);
+            Assert.Equal((open.Name, open.Content.Count), (copy.Name, copy.Content.Count));
         }
 
         [Fact]

@@ -15,6 +15,11 @@ namespace UnityEngine.UI.Extensions
                 _listeners += call;
             }
 
+            public void RemoveListener(UnityAction<int> call)
+            {
+                _listeners -= call;
+            }
+
             public void Invoke(int page)
             {
                 _listeners?.Invoke(page);

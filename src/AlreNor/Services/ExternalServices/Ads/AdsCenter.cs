@@ -82,7 +82,8 @@ namespace AlreNor.Services.ExternalServices.Ads{
                         return Promise<bool>.Resolved(false);
                     })
                     .Then(result => Promise<bool>.All(LoadInterstitial(), LoadRewarded(false,1)))
-                    .Then(_ => _initPromise.Resolve());
+                    .Then(_ => _initPromise.Resolve())
+                    .Catch(ex => _initPromise.Reject(ex));
             }
             else
             {
@@ -95,7 +96,7 @@ namespace AlreNor.Services.ExternalServices.Ads{
         
         /// <summary>
         /// Only the first call builds the instance. The returned promise resolves once consent
-        /// handling and the first interstitial and rewarded loads are done.
+        /// handling and the first interstitial and rewarded loads are done, and rejects when a load fails.
         /// </summary>
         public static IPromise Init(float minDelayBetweenInterstitial = 0, float maxDelayBetweenInterstitial = 30, int nbGamesBetweenInterstitial = 3, bool enableFirstAds = false, string appleId = null, string androidId = null)
         {

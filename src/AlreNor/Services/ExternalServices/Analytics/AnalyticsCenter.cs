@@ -87,7 +87,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
             for (int i = 0; i < _pending.Count; i++)
             {
                 var provider = _pending[i].provider;
-                if (!provider.IsReady || (provider is TenjinProvider tenjin && tenjin.TenjinInstance == null))
+                if (!provider.IsReady)
                     continue;
                 var pending = _pending[i];
                 _pending.RemoveAt(i--);

@@ -35,8 +35,8 @@ namespace AlreNor.Services.ExternalServices.Analytics {
                 }
             }
             if (parameters.ContainsKey("value")) {
-                // This cast only works if the boxed value is a float. Other numeric types throw.
-                valueToSum = (float)parameters["value"];
+                // Any boxed numeric type converts, e.g. an achievement's int value.
+                valueToSum = System.Convert.ToSingle(parameters["value"]);
                 parameters.Remove("value");
             }
             else {

@@ -33,7 +33,7 @@ namespace AlreNor.Services.ExternalServices.Analytics {
 			}
 			else {
 				// Every other event becomes a design event with a default value of 1.
-				GameAnalytics.NewDesignEvent(key, (parameters.ContainsKey("value"))?(float)parameters["value"]:1);
+				GameAnalytics.NewDesignEvent(key, (parameters.ContainsKey("value"))?System.Convert.ToSingle(parameters["value"]):1);
 			}
 		}
 	}

@@ -219,8 +219,6 @@ namespace AlreNor.Services.ExternalServices.Analytics {
                 sessionCount = eventNode["sessionCount"].AsInt;
                 sessionCount++;
                 SessionCountEvent();
-                // Saved at once so the incremented session count lasts even if no game ends.
-                Save();
             }
             if (eventNode.Has("numberOfRetries")) {
                 JSONObject obj = eventNode["numberOfRetries"].AsObject;
@@ -240,6 +238,8 @@ namespace AlreNor.Services.ExternalServices.Analytics {
                     numberOfAttempt[item] = obj[item];
                 }
             }
+            // Saved at once, with the loaded counters, so the incremented session count lasts even if no game ends.
+            Save();
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace AlreNor.Services.ExternalServices.Analytics {
 	public class TenjinProvider : MonoBehaviour, IAnalyticsProvider{
 		private static readonly string API_KEY = "YOUR_TENJIN_API_KEY";
 
-		public bool IsReady => true;
+		public bool IsReady => TenjinInstance != null;
 
 		public BaseTenjin TenjinInstance;
 

@@ -70,7 +70,7 @@ namespace AlreNor.Services.GameTools.OfflineShop
 
             // Once an image has been applied, later refreshes only update the status display.
             if (imageSet) return;
-            if (skin.img == null && skin.GetScriptable() != null)
+            if (skin.img != null && skin.GetScriptable() != null)
             {
                 foreach (var i in playerImg)
                 {
@@ -97,7 +97,7 @@ namespace AlreNor.Services.GameTools.OfflineShop
         {
             // Tapping the skin that is already equipped goes to OnSelectedClicked instead of
             // selecting it again.
-            if (Singleton<ShopManager<TCell,TSkin>>.Instance.selected.product.ProductId == skin.product.ProductId)
+            if (Singleton<ShopManager<TCell,TSkin>>.Instance.selected?.product.ProductId == skin.product.ProductId)
             {
                 OnSelectedClicked();
             }

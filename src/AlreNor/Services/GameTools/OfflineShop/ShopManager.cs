@@ -85,6 +85,7 @@ namespace AlreNor.Services.GameTools.OfflineShop
                 // Shows the first page title straight away; later titles follow the scroll view's
                 // page-change event.
                 UpdatePageTitle(0);
+                shopScrollView.OnSelectionPageChangedEvent.RemoveListener(UpdatePageTitle);
                 shopScrollView.OnSelectionPageChangedEvent.AddListener(UpdatePageTitle);
             }
         }

@@ -80,8 +80,8 @@ namespace AlreNor.Services.GameTools.OfflineShop
             var prm = new Promise<bool>();
             WaitForInit(() =>
             {
-                // WaitForInit only returns once scriptable is set; this check turns a missing
-                // asset into a rejection.
+                // WaitForInit returns once the product is set, when the asset lookup has run; this
+                // check turns a missing asset into a rejection.
                 if (scriptable == null)
                 {
                     prm.Reject(new Exception("Scriptable not ready for " + product.ProductId));
@@ -111,7 +111,7 @@ namespace AlreNor.Services.GameTools.OfflineShop
             // The manager is updated before OnActivate runs; SetSelected ignores the same id, so
             // the second call from Select does nothing.
             Singleton<ShopManager<TCell,TSkin>>.Instance.SetSelected(this);
-            if (scriptable == null)
+            if (scriptable != null)
             {
                 OnActivate(a);
             }
@@ -206,7 +206,7 @@ namespace AlreNor.Services.GameTools.OfflineShop
 
         private IEnumerator SubWaitForInit(Action a)
         {
-            while (product == null || scriptable == null)
+            while (product == null)
             {
                 yield return null;
             }

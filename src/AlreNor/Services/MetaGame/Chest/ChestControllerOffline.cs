@@ -98,7 +98,7 @@ namespace AlreNor.Services.MetaGame.Chest
         /// </summary>
         public static IPromise<List<OpenChest>> Buy(ChestProduct chest, CURRENCY currency, int quantity = 1)
         {
-            return MoneyController.Pay(currency, chest.GetPrice(currency))
+            return MoneyController.Pay(currency, chest.GetPrice(currency) * quantity)
                 .Then((wallet) => { return Open(chest, quantity); });
         }
         

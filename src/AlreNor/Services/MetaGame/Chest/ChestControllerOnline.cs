@@ -85,7 +85,7 @@ namespace AlreNor.Services.MetaGame.Chest
             dataValues.Add("currency", currency.ToString().ToLower());
             dataValues.Add("quantity", quantity);
             
-            MoneyController.Pay(currency, chest.GetPrice(currency));
+            MoneyController.Pay(currency, chest.GetPrice(currency) * quantity);
             
             return DataLoader.GetList<UserChest>("/chest/buy", "chests", dataValues, ChestController.CACHE_KEY, cacheTimeSpan: 3, timeUnit: TIME_UNIT.Hours);
         }

@@ -24,9 +24,8 @@ namespace AlreNor.Services.MetaGame.Chest
 
         public override void Init(JSONObject json, ShopCategory category)
         {
-            // Expects the serialized chest nested under "chest", a different layout from the one
-            // ToJSON writes.
-            base.Init(json["chest"].AsObject, category);
+            // Reads the flat layout that ToJSON writes: the chest's fields beside "content".
+            base.Init(json, category);
             Content = json["content"].AsArray.ConvertIntoList<OfferedProduct>();
         }
 
