@@ -166,7 +166,7 @@ namespace Example
             var o = new StringBuilder("== daily rewards\n");
             string States() => string.Join(" ", Result(DailyRewardController.Get()).Select(d => d.State));
             o.AppendLine("day 1: " + States());
-            o.AppendLine("claim: " + Try(() => DailyRewardController.Claim(Result(DailyRewardController.Get())[0]), _ => "done") + ", " + Wallet());
+            o.AppendLine("claim: " + Try(() => DailyRewardController.Claim(Result(DailyRewardController.Get())[0]), p => p.ProductId) + ", " + Wallet());
             DaysPass(1);
             o.AppendLine("day 2: " + States());
             o.AppendLine("claim all: " + Try(() => DailyRewardController.ClaimAll(), l => string.Join(", ", l.Select(p => p.ProductId))));

@@ -71,7 +71,7 @@ namespace Tests
             string text = DailyRewards();
             foreach (string line in new[]
                      {
-                         "day 1: CLAIMABLE UNAVAILABLE", "claim: done, wallet 100 coins", "day 2: CLAIMED CLAIMABLE UNAVAILABLE",
+                         "day 1: CLAIMABLE UNAVAILABLE", "claim: coins_small, wallet 100 coins", "day 2: CLAIMED CLAIMABLE UNAVAILABLE",
                          "claim all: coins_small", "restore with premium: done", "now: CLAIMED CLAIMED CLAIMABLE UNAVAILABLE",
                          "reset: CLAIMABLE UNAVAILABLE", "day 7: CLAIMED CLAIMED CLAIMED CLAIMED CLAIMED CLAIMED CLAIMABLE, claim all: green",
                          "the day after: CLAIMABLE UNAVAILABLE", "restore prices: 5 premium", "admin update: 3 premium, 800 coins"

@@ -40,6 +40,16 @@ namespace Tests
             return value;
         }
 
+        /// <summary>A manager as the race scene has it, preloading the video interstitial.</summary>
+        static GameObject VideoManager()
+        {
+            var manager = new GameObject("CrossPromotionManager");
+            manager.SetActive(false);
+            Host.Set(manager.AddComponent<CrossPromotionManager>(), "PreloadTypes", new[] { CROSSPROMOTION_TYPE.VIDEO_INTERSTITIAL_320_570 });
+            manager.SetActive(true);
+            return manager;
+        }
+
         static GameObject Find(string name) => Host.SceneObjects().First(g => g.name == name || g.name == name + "(Clone)");
 
         [Fact]
@@ -191,14 +201,55 @@ namespace Tests
             Get(ApplicationController.GetSelectedApplication(true));
             Get(CrossPromotionController.GetPromotion(CROSSPROMOTION_TYPE.VIDEO_INTERSTITIAL_320_570));
             CloudServer.Stop();
-            var manager = new GameObject("CrossPromotionManager");
-            manager.SetActive(false);
-            Host.Set(manager.AddComponent<CrossPromotionManager>(), "PreloadTypes", new[] { CROSSPROMOTION_TYPE.VIDEO_INTERSTITIAL_320_570 });
-            manager.SetActive(true);
+            var manager = VideoManager();
             Host.Step(3);
             var promotion = CrossPromotionController.promotions[VideoType];
             Assert.StartsWith("http://", promotion.PromotionMedia.URL);
             Assert.Equal(promotion.PromotionMedia.URL, CrossPromotionManager.CrossPromotionVideoPlayer[promotion.Slug + "_" + VideoType].url);
+        }
+
+        [Fact]
+        public void A_video_still_preparing_is_refused_and_a_second_init_adds_no_player()
+        {
+            Play.StartSdk();
+            var video = CROSSPROMOTION_TYPE.VIDEO_INTERSTITIAL_320_570;
+            var manager = VideoManager();
+            Host.Step();
+            CrossPromotionManager.Instance.Init(video);
+            Assert.Empty(CrossPromotionManager.CrossPromotionVideoPlayer);
+            Assert.Contains("not ready", Settle(CrossPromotionManager.Instance.DisplayCrossPromo(video)).error.Message);
+            Host.Step(10);
+            Assert.Single(CrossPromotionManager.CrossPromotionVideoPlayer);
+            Assert.Single(manager.GetComponentsInChildren<UnityEngine.Video.VideoPlayer>());
+        }
+
+        [Fact]
+        public void A_video_answered_with_an_error_is_not_kept_as_downloaded()
+        {
+            string dataPath = Play.StartSdk();
+            Get(CrossPromotionController.GetPromotion(CROSSPROMOTION_TYPE.VIDEO_INTERSTITIAL_320_570));
+            string file = Path.Combine(dataPath, "DataCache", "CROSS_PROMOTION_APPS_" + VideoType + "_android.json");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("/media/video/", "/media/missing/"));
+            Play.NewProcess();
+            var manager = VideoManager();
+            Host.Step(3);
+            var player = Assert.Single(CrossPromotionManager.CrossPromotionVideoPlayer).Value;
+            Assert.StartsWith("http://", player.url);
+            Assert.Empty(Directory.GetFiles(Path.Combine(dataPath, "CrossPromoMedias")));
+        }
+
+        [Fact]
+        public void An_interstitial_scene_without_its_root_gives_false_and_leaves_the_game_running()
+        {
+            Play.StartSdk();
+            Host.RegisterScene(CrossPromoScenes.Interstitial, () =>
+                Host.Set(new GameObject(CrossPromoScenes.Interstitial).AddComponent<AlreNor.Hub.HubPageController>(), "Pages", new AlreNor.Hub.AbstractPage[0]));
+            VideoManager();
+            Host.Step(3);
+            bool? shown = null;
+            CrossPromotionController.GetInterstitial().Then(result => { shown = result; });
+            Host.Step();
+            Assert.Equal((false, 1f), (shown, Time.timeScale));
         }
 
         [Fact]

@@ -35,7 +35,8 @@ namespace UnityEngine.Networking
                 var body = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 isHttpError = !response.IsSuccessStatusCode;
                 if (isHttpError) error = $"HTTP/1.1 {responseCode} {response.ReasonPhrase}";
-                if (!isHttpError || downloadHandler is DownloadHandlerBuffer) downloadHandler?.Receive(body);
+                // An error answer's body is received too, as the engine does (a file handler writes it).
+                downloadHandler?.Receive(body);
             }
             catch (Exception e) when (e is HttpRequestException || e is OperationCanceledException)
             {

@@ -11,7 +11,11 @@ namespace AlreNor.Tools.NET
 
         public void openAppInStore(string appId)
         {
+#if UNITY_IOS
+            Application.OpenURL("itms-apps://itunes.apple.com/app/id" + appId);
+#else
             Application.OpenURL("market://details?id=" + appId);
+#endif
         }
     }
 }

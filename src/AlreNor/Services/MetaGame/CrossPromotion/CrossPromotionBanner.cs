@@ -26,10 +26,12 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                     // twice per click.
                     Button.onClick.AddListener(OnClickAds);
                     ResizeElement(GetComponent<RectTransform>());
+                    IsLoading = false;
                 })
                 .CatchInMainThread(err =>
                 {
                     ShellLog.LogWarning(ShellLog.LogSource.CrossPromotion, err);
+                    IsLoading = false;
                 });
         }
     }

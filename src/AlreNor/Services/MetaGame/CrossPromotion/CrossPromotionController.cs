@@ -121,12 +121,12 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                     return scene.AdClosed;
                 }).Then<bool>(() =>
                 {
-                    // Time scale is only restored on success; on failure the catch returns false
-                    // without touching it.
+                    // Time scale is restored on success, and on failure by the catch, which returns false.
                     Time.timeScale = 1;
                     return Promise<bool>.Resolved(true);
                 }).Catch(err =>
                 {
+                    Time.timeScale = 1;
                     return Promise<bool>.Resolved(false);
                 });
         }

@@ -163,6 +163,12 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             {
                 // Pausing at frame 0 keeps the prepared player on its first frame until
                 // DisplayCrossPromo plays it.
+                // A second Init made its own player while this one prepared: the first one kept stays.
+                if (CrossPromotionVideoPlayer.ContainsKey(GetCrossPromoVideoPlayerKey(crossPromotionModel)))
+                {
+                    Destroy(videoPlayer);
+                    return;
+                }
                 videoPlayer.Pause();
                 videoPlayer.frame = 0;
                 CrossPromotionVideoPlayer.Add(GetCrossPromoVideoPlayerKey(crossPromotionModel), videoPlayer);
@@ -202,6 +208,8 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                 if (webRequest.isNetworkError || webRequest.isHttpError)
                 {
                     Debug.Log(webRequest.error);
+                    // The file holds the error's answer, not the video.
+                    File.Delete(localFile);
                     promise.Reject(new Exception(webRequest.error));
                 }
                 else
@@ -272,6 +280,9 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             
             if (promotionModel.IsVideo)
             {
+                // A player still preparing is not registered yet.
+                if (!CrossPromotionVideoPlayer.ContainsKey(videoPlayerKey))
+                    return Promise<CrossPromotionModel>.Rejected(new Exception("Video is not ready to be displayed"));
                 CrossPromotionVideoPlayer[videoPlayerKey].targetTexture = texture;
                 CrossPromotionVideoPlayer[videoPlayerKey].Play();
                 if (!CrossPromotionVideoPlayer[videoPlayerKey].isPrepared)

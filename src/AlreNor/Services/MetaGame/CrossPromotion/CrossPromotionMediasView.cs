@@ -118,7 +118,11 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                 Time.timeScale = 0;
             }
         
+#if UNITY_IOS
+            AppstoreHandler.Instance.openAppInStore(promotedApplication.iOSAppId);
+#else
             AppstoreHandler.Instance.openAppInStore(promotedApplication.AndroidAppId);
+#endif
             // The request is only sent; its result is not used here.
             WebRequest.GetRequest(crossPromoUrl);
         }

@@ -47,6 +47,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
 
 		public void OnCloseAd()
 		{
+            CloseButton.SetActive(false);
             InterstitialCamera.gameObject.SetActive(false);
             sceneCamera.gameObject.SetActive(true);
             // AdClosed resolves only after the unload completes, so callers continue once the

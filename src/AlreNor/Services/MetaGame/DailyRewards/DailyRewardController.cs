@@ -523,10 +523,10 @@ namespace AlreNor.Services.MetaGame.DailyRewards
         /// </returns>
         public static IPromise<ShopProduct> Claim(DailyRewardProduct dailyRewardProduct)
         {
-            // Only CLAIMABLE products can be claimed; others reject with null.
+            // Only CLAIMABLE products can be claimed; others reject.
             if (dailyRewardProduct.State != DailyRewardProduct.STATE.CLAIMABLE)
             {
-                return Promise<ShopProduct>.Rejected(null);
+                return Promise<ShopProduct>.Rejected(new SystemException("DailyRewardProduct is not claimable"));
             }
             return Claim(dailyRewardProduct.ActionToken);
         }
@@ -553,7 +553,7 @@ namespace AlreNor.Services.MetaGame.DailyRewards
                 if (productRefClaim == null)
                 {
                     ShellLog.LogWarning("No DailyRewardProduct was found with this action token");
-                    return Promise<ShopProduct>.Rejected(null);
+                    return Promise<ShopProduct>.Rejected(new SystemException("No DailyRewardProduct was found with this action token"));
                 }
                 else
                 {
@@ -565,8 +565,7 @@ namespace AlreNor.Services.MetaGame.DailyRewards
 
                         DataCache.CacheList(CACHE_KEY, dailyRewardProducts);
 
-                        // Resolves null rather than the unlocked product.
-                        return Promise<ShopProduct>.Resolved(null);
+                        return Promise<ShopProduct>.Resolved(product.Product);
                     }).Catch(Promise<ShopProduct>.Rejected);
                 }
             });
