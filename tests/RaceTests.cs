@@ -153,7 +153,12 @@ namespace Tests
             Play.Run("click ShopTab");
             Assert.Contains("UpgradeBadge: !", Play.Run("screen"));
 
-            Play.Run("click UpgradeTab", "click SpeedUpgradeButton");
+            // A surplus tab without a window of its own leaves the open tab as it is.
+            Object.Instantiate(Find("ChallengeTab"), Find("ChallengeTab").transform.parent);
+            string surplus = Play.Run("click UpgradeTab", "click ChallengeTab(Clone)", "screen");
+            Assert.DoesNotContain("Error", surplus);
+            Assert.DoesNotContain("UpgradeBadge", surplus);
+            Play.Run("click SpeedUpgradeButton");
             Assert.Equal(("$70", " 549", "LVL 2", "61.2 km/h"), (Text("Money"), Text("SpeedPrice"), Text("SpeedLevel"), Text("SpeedValue")));
             Play.Run("click BoostUpgradeButton");
             Assert.Equal(("$20", "LVL 2", "2.1 s"), (Text("Money"), Text("BoostLevel"), Text("BoostValue")));

@@ -55,9 +55,10 @@ namespace EasyUtils.EasyUpgradeWindow
 
         private void OnClickTab(Tab clicked_tab)
         {
-            // An unknown tab gives -1, which hides every tab; ToggleTo then indexes with -1 and
-            // throws.
+            // An unknown tab (one without a window, or another window's) gives -1 and changes
+            // nothing.
             int index = _frames.FindIndex(f => f.tab == clicked_tab);
+            if (index < 0) return;
             OnClickTab(index);
         }
 
