@@ -85,6 +85,11 @@ namespace Tests
             Assert.Equal("MoonBanner", Find("SpecialModeBanner").GetComponent<Image>().overrideSprite.name);
             Assert.Equal("SpaceSky", RenderSettings.skybox.name);
             Assert.True(Find("Earth").activeSelf);
+
+            // A pattern whose prefab sits off the origin still starts where the one before it ends.
+            Resources.Load<GameObject>("Patterns/EasyJump").transform.position = new Vector3(3, 2, 5);
+            SetLevel(0);
+            Assert.Equal(new[] { 0f, 100f, 220f }, Object.FindObjectsOfType<Pattern>().Select(Z).OrderBy(z => z));
         }
 
         [Fact]

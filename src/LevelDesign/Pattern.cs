@@ -48,7 +48,7 @@ namespace LevelDesign
         public void SetStartPoint(Vector3 point)
         {
             // Moves the pattern so its start point sits exactly on the given point.
-            Vector3 offset = transform.InverseTransformDirection(GetStartPoint());
+            Vector3 offset = GetStartPoint() - transform.position;
             transform.position = point - offset;
         }
 
