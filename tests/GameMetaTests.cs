@@ -228,12 +228,19 @@ namespace Tests
         }
 
         [Fact]
-        public void A_failed_ad_still_pays_the_base_reward()
+        public void A_failed_ad_still_pays_the_base_reward_and_closes_the_screen()
         {
             Play.StartGame();
             Play.Run("away 2", "wait 0.5", "nofill");
             Play.Run("click WelcomeBackDoubleButton", "wait 0.5");
             Assert.Equal(40, Money);
+            Assert.DoesNotContain("WelcomeBack", Play.Run("screen"));
+
+            // An ad whose load never answers times out: the base reward is paid and the screen closes.
+            Play.Run("nofill off", "away 2", "wait 0.5");
+            Host.Set(MoPubProvider.Instance, "androidIds", new MoPubPlateformIds());
+            Play.Run("click WelcomeBackDoubleButton", $"wait {AdsCenter.TimeOutSecond + 1}");
+            Assert.Equal(80, Money);
             Assert.DoesNotContain("WelcomeBack", Play.Run("screen"));
         }
 

@@ -36,7 +36,11 @@ namespace UI.WelcomeBack
 
             var promiseAdSeen = AdsCenter.Instance.DisplayRewarded();
             promiseAdSeen.Then(token => OnAdSeen(token, upgradeMenu));
-            promiseAdSeen.Catch(exception => OnAdFailed(upgradeMenu));
+            promiseAdSeen.Catch(exception =>
+            {
+                OnAdFailed(upgradeMenu);
+                SendMessageUpwards("OnCollected");
+            });
 
             Haptic.Heavy();
         }
