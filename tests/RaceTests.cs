@@ -96,7 +96,11 @@ namespace Tests
         public void Job2_a_race_steers_collects_boosts_falls_under_the_following_camera_and_ends_on_an_obstacle()
         {
             Play.StartGame();
+            Play.Run("wait 3");
             StartRace();
+            // The fog eases over 3 s from the race start, from 400 toward the weather's 80 to 300.
+            Play.Run("wait 1");
+            Assert.InRange(RenderSettings.fogEndDistance, 280, 370);
             Assert.True(Player.IsRacing && Snowboarder.FindContenders().All(b => b.IsRacing));
             Play.Run("press 540 900", "drag 580 900", "wait 0.5", "release");
             Assert.True(Player.transform.position.x > 0.3f);

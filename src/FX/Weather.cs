@@ -21,14 +21,12 @@ namespace FX
 
         void Awake()
         {
-            // Time.time only advances with the time scale, and the easing counts from Awake, not
-            // from race start.
-            startTime = Time.time;
             Randomize();
             ApplyWeather(startConfig);
 
+            // Time.time only advances with the time scale; the easing counts from race start.
             EventListenerCenter.Default.SubscribeUntilDestroy<bool>("gamestart", gameObject,
-                (b) => { isInterpolating = true; });
+                (b) => { startTime = Time.time; isInterpolating = true; });
         }
 
         void Update()
@@ -39,7 +37,7 @@ namespace FX
             }
 
             float currentTime = Time.time - startTime;
-            // With startDuration 2, one second after Awake the curve is sampled at 0.5; zero
+            // With startDuration 2, one second after race start the curve is sampled at 0.5; zero
             // duration divides by zero.
             float t = currentTime / startDuration;
             t = interpolationCurve.Evaluate(t);
