@@ -321,6 +321,7 @@ namespace Tests
             var coins = Object.FindObjectsOfType<Coin>().Select(c => c.transform).OrderBy(c => Vector3.Distance(c.position, player.position)).ToList();
             var (near, far) = (coins[^2], coins[^1]);
             near.position = player.position + Vector3.forward * 30;
+            near.rotation = Quaternion.Euler(0, 180, 0);
             var farPosition = far.position;
             Play.Run("wait 0.1");
             Assert.InRange(Vector3.Distance(near.position, player.position), 15, 25);

@@ -43,7 +43,7 @@ namespace LevelDesign.SpecialModes
                     continue;
                 }
                 
-                coin.transform.Translate(Speed * difference.normalized * Time.deltaTime);
+                coin.transform.Translate(Speed * difference.normalized * Time.deltaTime, Space.World);
             }
         }
     }
