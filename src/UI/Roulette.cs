@@ -107,8 +107,9 @@ namespace UI
 		public void Stop()
 		{
 			// Setting stopping keeps the timed stop from playing "End" a second time after a
-			// manual stop.
+			// manual stop; clearing spinning keeps later taps from stopping it again.
 			stopping = true;
+			spinning = false;
 			animator.Play("End");
 		}
 
