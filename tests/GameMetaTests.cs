@@ -106,6 +106,7 @@ namespace Tests
             string tab = Play.Run("wait 0.6", "click ChallengeTab", "screen");
             Assert.Contains("ChallengeProgress/Title: Gold rush", tab);
             Assert.Contains("ChallengeProgress/Description: Collect 5 coins", tab);
+            Assert.Contains("ChallengeProgress/Reward:  50", tab);
             Play.Run("click StartButton", "wait 0.2");
             for (int i = 0; i < 5; i++) Play.Run("touch Player Coin", "wait 1.2");
             string race = Play.Run("screen");

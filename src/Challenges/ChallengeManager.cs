@@ -153,6 +153,7 @@ namespace Challenges
             // serialized list, so that list needs at least three entries.
             if (challengeCompletionHistory.Count == 0)
             {
+                challenges[2].reward = upgradeMenu.GetUpgradePrice(UpgradeMenu.Upgrade.Earning);
                 return challenges[2];
             }
 
