@@ -283,7 +283,12 @@ namespace Tests
             // A dead bot comes back behind the player.
             RunUntil(() => Snowboarder.FindContenders().Any(b => b.name == bots[0].name && b != bots[0] && b));
             Play.Run("wait 0.1");
-            Assert.InRange(Z(Snowboarder.FindContenders().First(b => b.name == bots[0].name)) - Z(Player), -12, -8);
+            var back = Snowboarder.FindContenders().First(b => b.name == bots[0].name);
+            Assert.InRange(Z(back) - Z(Player), -12, -8);
+            // ...and is kept near the player like the others.
+            back.transform.position = new Vector3(0, 0.1f, Z(Player) - 60);
+            Play.Run("wait 0.1");
+            Assert.InRange(Z(back) - Z(Player), -12, -8);
 
             Play.Run("touch Player/Head Ground", "wait 0.5", "touch Player FinishLine");
             Assert.False(Shown("FinishLineMenu"));

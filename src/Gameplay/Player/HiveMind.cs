@@ -252,6 +252,7 @@ namespace Gameplay.Player {
       snowboarder.name = name;
       snowboarder.gameObject.SetActive(true);
       snowboarder.Race();
+      contenders.Add(snowboarder);
       // Places the new rider behind the player with a speed bonus, unless race progress is past
       // the cheat cutoff.
       Cheat(snowboarder);
