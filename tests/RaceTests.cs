@@ -212,6 +212,12 @@ namespace Tests
         public void The_rank_puts_finished_riders_first_then_living_ones_further_down_and_the_crown_goes_to_the_first()
         {
             Play.StartGame();
+            // Within the snap distance of its place half a metre above the leader's slot, the crown snaps there.
+            var crown = Object.FindObjectOfType<Crown>().transform;
+            var place = Player.GetComponentInChildren<CrownSlot>().transform.position + Vector3.up * 0.5f;
+            crown.position = place + Vector3.up * 0.9f;
+            Play.Run("wait 0.03");
+            Assert.Equal(place.y, crown.position.y, 3);
             StartRace();
             Play.Run("wait 1");
             var bots = Snowboarder.FindContenders().OrderBy(Z).ToList();

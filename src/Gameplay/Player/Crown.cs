@@ -30,7 +30,7 @@ namespace Gameplay.Player {
     /// target.
     /// </summary>
     bool ShouldSnap => target != null && TargetDistance <= snapDistance;
-    float TargetDistance => Vector3.Distance(this.target.transform.position, this.transform.position);
+    float TargetDistance => Vector3.Distance(this.target.transform.position + new Vector3(0, heightOffset, 0), this.transform.position);
     private void Start() {
       isSpecialLevel = LevelDesign.LevelBuilder.IsSpecialLevel;
       defaultMesh.SetActive(!isSpecialLevel);
