@@ -51,10 +51,8 @@ namespace Gameplay
                 currentOffset.y = -yFakeGyroValue;
             }
 
-            // This scales the stored offset in place, so next frame accumulates from the scaled
-            // value unless maxOffset is 1.
-            currentOffset *= maxOffset;
-            transform.position = startPosition + (Vector3)currentOffset;
+            // Only the applied offset is scaled, so the stored one keeps accumulating unscaled.
+            transform.position = startPosition + (Vector3)(currentOffset * maxOffset);
             transform.LookAt(Snowboarder.Player().transform);
         }
     }

@@ -254,8 +254,8 @@ namespace LevelDesign
         }
         
         /// <summary>
-        /// Nothing stops this from going below 0.
+        /// Stops at 0, the first level.
         /// </summary>
-        public static void RewindLevel() => CurrentLevelIndex--;
+        public static void RewindLevel() => CurrentLevelIndex = System.Math.Max(0, CurrentLevelIndex - 1);
     }
 }

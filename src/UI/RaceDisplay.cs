@@ -12,7 +12,7 @@ namespace UI
 			// Awake is called again here to make sure left is computed before it is read.
 			Awake();
 			var text = GetComponent<Text>();
-			text.text = left < 1 ? "race" : "races";
+			text.text = left == 1 ? "race" : "races";
 		}
 	}
 }

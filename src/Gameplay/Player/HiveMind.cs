@@ -235,8 +235,8 @@ namespace Gameplay.Player {
     }
 
     void OnSnowboarderDestroyed(Snowboarder deadSnowboarder) {
-      if (deadSnowboarder != null)
-        contenders.Remove(deadSnowboarder);
+      if (deadSnowboarder == null) return;
+      contenders.Remove(deadSnowboarder);
       // After victory disables this component, dead contenders are no longer respawned.
       if (!this.enabled) return;
       StartCoroutine(RespawnSnowBoarder(deadSnowboarder.name));

@@ -223,9 +223,8 @@ namespace Gameplay.Player
             {
                 var acceleration = (Body.velocity - previousVelocity) / Time.deltaTime;
                 var bonus = GetBoosterBonusSpeed();
-                // Bonus is added in speed units, not normalised, but the setter clamps the blend
-                // to -1..1.
-                Stickman.ZBlend = ZVelocity / ForwardMaximumSpeed + bonus;
+                // Bonus is normalised like the velocity; the setter clamps the blend to -1..1.
+                Stickman.ZBlend = (ZVelocity + bonus) / ForwardMaximumSpeed;
 
                 // Overwrites the serialized value every frame, so the inspector setting has no
                 // effect.
@@ -288,7 +287,7 @@ namespace Gameplay.Player
             Gizmos.color = Color.green;
             Vector3 position = transform.position;
             if (CurrentDirection != Vector3.zero) Gizmos.DrawLine(position, position + CurrentDirection * 10f);
-            Gizmos.DrawCube(position - Vector3.down * minDistanceFromGround, Vector3.one * 0.5f);
+            Gizmos.DrawCube(position + Vector3.down * minDistanceFromGround, Vector3.one * 0.5f);
         }
 
         private void OnCollisionEnter(Collision other)

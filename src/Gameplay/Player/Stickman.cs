@@ -112,7 +112,7 @@ namespace Gameplay.Player
             if (trickyJump || !InAir) return;
             trickyJump = true;
             if (istrickGrabbingFxNotNull)
-                trickGrabbingFx.gameObject.SetActive(true);
+                trickGrabbingFx.gameObject.SetActive(false);
 
             if (istrickGrabbedFxNotNull)
                 trickGrabbedFx.gameObject.SetActive(true);
