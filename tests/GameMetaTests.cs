@@ -106,6 +106,7 @@ namespace Tests
             string tab = Play.Run("wait 0.6", "click ChallengeTab", "screen");
             Assert.Contains("ChallengeProgress/Title: Gold rush", tab);
             Assert.Contains("ChallengeProgress/Description: Collect 5 coins", tab);
+            Assert.Contains("ChallengeProgress/Reward:  50", tab);
             Play.Run("click StartButton", "wait 0.2");
             for (int i = 0; i < 5; i++) Play.Run("touch Player Coin", "wait 1.2");
             string race = Play.Run("screen");
@@ -228,12 +229,19 @@ namespace Tests
         }
 
         [Fact]
-        public void A_failed_ad_still_pays_the_base_reward()
+        public void A_failed_ad_still_pays_the_base_reward_and_closes_the_screen()
         {
             Play.StartGame();
             Play.Run("away 2", "wait 0.5", "nofill");
             Play.Run("click WelcomeBackDoubleButton", "wait 0.5");
             Assert.Equal(40, Money);
+            Assert.DoesNotContain("WelcomeBack", Play.Run("screen"));
+
+            // An ad whose load never answers times out: the base reward is paid and the screen closes.
+            Play.Run("nofill off", "away 2", "wait 0.5");
+            Host.Set(MoPubProvider.Instance, "androidIds", new MoPubPlateformIds());
+            Play.Run("click WelcomeBackDoubleButton", $"wait {AdsCenter.TimeOutSecond + 1}");
+            Assert.Equal(80, Money);
             Assert.DoesNotContain("WelcomeBack", Play.Run("screen"));
         }
 
@@ -314,6 +322,7 @@ namespace Tests
             var coins = Object.FindObjectsOfType<Coin>().Select(c => c.transform).OrderBy(c => Vector3.Distance(c.position, player.position)).ToList();
             var (near, far) = (coins[^2], coins[^1]);
             near.position = player.position + Vector3.forward * 30;
+            near.rotation = Quaternion.Euler(0, 180, 0);
             var farPosition = far.position;
             Play.Run("wait 0.1");
             Assert.InRange(Vector3.Distance(near.position, player.position), 15, 25);

@@ -85,13 +85,22 @@ namespace Tests
             Assert.Equal("MoonBanner", Find("SpecialModeBanner").GetComponent<Image>().overrideSprite.name);
             Assert.Equal("SpaceSky", RenderSettings.skybox.name);
             Assert.True(Find("Earth").activeSelf);
+
+            // A pattern whose prefab sits off the origin still starts where the one before it ends.
+            Resources.Load<GameObject>("Patterns/EasyJump").transform.position = new Vector3(3, 2, 5);
+            SetLevel(0);
+            Assert.Equal(new[] { 0f, 100f, 220f }, Object.FindObjectsOfType<Pattern>().Select(Z).OrderBy(z => z));
         }
 
         [Fact]
         public void Job2_a_race_steers_collects_boosts_falls_under_the_following_camera_and_ends_on_an_obstacle()
         {
             Play.StartGame();
+            Play.Run("wait 3");
             StartRace();
+            // The fog eases over 3 s from the race start, from 400 toward the weather's 80 to 300.
+            Play.Run("wait 1");
+            Assert.InRange(RenderSettings.fogEndDistance, 280, 370);
             Assert.True(Player.IsRacing && Snowboarder.FindContenders().All(b => b.IsRacing));
             Play.Run("press 540 900", "drag 580 900", "wait 0.5", "release");
             Assert.True(Player.transform.position.x > 0.3f);
@@ -153,7 +162,12 @@ namespace Tests
             Play.Run("click ShopTab");
             Assert.Contains("UpgradeBadge: !", Play.Run("screen"));
 
-            Play.Run("click UpgradeTab", "click SpeedUpgradeButton");
+            // A surplus tab without a window of its own leaves the open tab as it is.
+            Object.Instantiate(Find("ChallengeTab"), Find("ChallengeTab").transform.parent);
+            string surplus = Play.Run("click UpgradeTab", "click ChallengeTab(Clone)", "screen");
+            Assert.DoesNotContain("Error", surplus);
+            Assert.DoesNotContain("UpgradeBadge", surplus);
+            Play.Run("click SpeedUpgradeButton");
             Assert.Equal(("$70", " 549", "LVL 2", "61.2 km/h"), (Text("Money"), Text("SpeedPrice"), Text("SpeedLevel"), Text("SpeedValue")));
             Play.Run("click BoostUpgradeButton");
             Assert.Equal(("$20", "LVL 2", "2.1 s"), (Text("Money"), Text("BoostLevel"), Text("BoostValue")));
@@ -198,6 +212,12 @@ namespace Tests
         public void The_rank_puts_finished_riders_first_then_living_ones_further_down_and_the_crown_goes_to_the_first()
         {
             Play.StartGame();
+            // Within the snap distance of its place half a metre above the leader's slot, the crown snaps there.
+            var crown = Object.FindObjectOfType<Crown>().transform;
+            var place = Player.GetComponentInChildren<CrownSlot>().transform.position + Vector3.up * 0.5f;
+            crown.position = place + Vector3.up * 0.9f;
+            Play.Run("wait 0.03");
+            Assert.Equal(place.y, crown.position.y, 3);
             StartRace();
             Play.Run("wait 1");
             var bots = Snowboarder.FindContenders().OrderBy(Z).ToList();
@@ -269,7 +289,12 @@ namespace Tests
             // A dead bot comes back behind the player.
             RunUntil(() => Snowboarder.FindContenders().Any(b => b.name == bots[0].name && b != bots[0] && b));
             Play.Run("wait 0.1");
-            Assert.InRange(Z(Snowboarder.FindContenders().First(b => b.name == bots[0].name)) - Z(Player), -12, -8);
+            var back = Snowboarder.FindContenders().First(b => b.name == bots[0].name);
+            Assert.InRange(Z(back) - Z(Player), -12, -8);
+            // ...and is kept near the player like the others.
+            back.transform.position = new Vector3(0, 0.1f, Z(Player) - 60);
+            Play.Run("wait 0.1");
+            Assert.InRange(Z(back) - Z(Player), -12, -8);
 
             Play.Run("touch Player/Head Ground", "wait 0.5", "touch Player FinishLine");
             Assert.False(Shown("FinishLineMenu"));

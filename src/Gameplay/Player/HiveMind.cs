@@ -235,8 +235,8 @@ namespace Gameplay.Player {
     }
 
     void OnSnowboarderDestroyed(Snowboarder deadSnowboarder) {
-      if (deadSnowboarder != null)
-        contenders.Remove(deadSnowboarder);
+      if (deadSnowboarder == null) return;
+      contenders.Remove(deadSnowboarder);
       // After victory disables this component, dead contenders are no longer respawned.
       if (!this.enabled) return;
       StartCoroutine(RespawnSnowBoarder(deadSnowboarder.name));
@@ -252,6 +252,7 @@ namespace Gameplay.Player {
       snowboarder.name = name;
       snowboarder.gameObject.SetActive(true);
       snowboarder.Race();
+      contenders.Add(snowboarder);
       // Places the new rider behind the player with a speed bonus, unless race progress is past
       // the cheat cutoff.
       Cheat(snowboarder);
