@@ -222,7 +222,7 @@ namespace AlreNor.Services.ExternalServices.Ads{
             
             // The provider load runs on the main thread once the SDK is ready, and each result is
             // reported to the back-off so it can plan the next retry.
-            return WaitUntilIntialized().ThenInMainThread(()=> _provider.LoadInterstitial(exponentialBackOff, nbRepeat).Then(loaded =>
+            return WaitUntilInitialized().ThenInMainThread(()=> _provider.LoadInterstitial(exponentialBackOff, nbRepeat).Then(loaded =>
             {
                 if (_interLoadBackOff != null)
                 {
@@ -248,7 +248,7 @@ namespace AlreNor.Services.ExternalServices.Ads{
         {
             ShowLoadingScreen();
             
-            return WaitUntilIntialized()
+            return WaitUntilInitialized()
                 .Then(()=>
                 {
                     if (_provider.IsInterstitialReady)
@@ -336,7 +336,7 @@ namespace AlreNor.Services.ExternalServices.Ads{
             else if(!exponentialBackOff)
                 _rewardedLoadBackOff.Reset();
             
-            return WaitUntilIntialized().ThenInMainThread(()=> _provider.LoadRewarded(exponentialBackOff, nbRepeat).Then(loaded =>
+            return WaitUntilInitialized().ThenInMainThread(()=> _provider.LoadRewarded(exponentialBackOff, nbRepeat).Then(loaded =>
             {
                 if (_rewardedLoadBackOff != null)
                 {
@@ -362,7 +362,7 @@ namespace AlreNor.Services.ExternalServices.Ads{
         {
             ShowLoadingScreen();
 
-            return WaitUntilIntialized()
+            return WaitUntilInitialized()
                 .Then(() =>
                 {
                     Promise<ActionToken> result 
@@ -372,8 +372,7 @@ namespace AlreNor.Services.ExternalServices.Ads{
                     {
                         // An empty provider token means no reward was earned, so null is returned
                         // and nothing is sent to the server.
-                        bool providerReturnemptyToken = string.IsNullOrEmpty(token);
-                        if (providerReturnemptyToken)
+                        if (string.IsNullOrEmpty(token))
                         {
                             if (result.CurState == PromiseState.Pending)
                                 result.Resolve(null);
@@ -453,7 +452,7 @@ namespace AlreNor.Services.ExternalServices.Ads{
 
         public IPromise DisplayBanner()
         {
-            return WaitUntilIntialized()
+            return WaitUntilInitialized()
                 .Then(() => _provider.DisplayBanner());
         }
 
@@ -474,7 +473,7 @@ namespace AlreNor.Services.ExternalServices.Ads{
                 return _gdprPromise;
             
             lastGDPRLocation = location;
-            _gdprPromise = WaitUntilIntialized().ThenInMainThread(() =>
+            _gdprPromise = WaitUntilInitialized().ThenInMainThread(() =>
             {
                 if (_provider.CanShowPopUp() || force)
                 {
@@ -504,7 +503,7 @@ namespace AlreNor.Services.ExternalServices.Ads{
 
         internal void SetGDPRConsent(GDPREvents.CONSENT_TYPE type)
         {
-            WaitUntilIntialized().Then(() =>
+            WaitUntilInitialized().Then(() =>
             {
                 // Analytics get a status change only when the consent really changes, tagged with
                 // the last popup's kind and location.
@@ -535,7 +534,7 @@ namespace AlreNor.Services.ExternalServices.Ads{
         private static Promise _initPromise;
         private Promise<bool> _gdprPromise;
 
-        private IPromise WaitUntilIntialized()
+        private IPromise WaitUntilInitialized()
         {
             if (_isProviderInitialized)
                 return Promise.Resolved();

@@ -17,12 +17,12 @@ namespace AlreNor.Services.ExternalServices.Analytics {
         /// becomes "name", and any after that become "key2", "key3" and so on.
         /// </summary>
         public void SendEvent (string key, Dictionary<string, object> parameters = null) {
-            bool hasValue = false;
+            bool logWithoutValue = false;
             float valueToSum = 0f;
             var keyArray = key.Split(':');
             key = keyArray[0];
             if (parameters == null) {
-                hasValue = true;
+                logWithoutValue = true;
                 parameters = new Dictionary<string, object>();
             }
             if (keyArray.Length > 1) {
@@ -40,10 +40,10 @@ namespace AlreNor.Services.ExternalServices.Analytics {
                 parameters.Remove("value");
             }
             else {
-                hasValue = true;
+                logWithoutValue = true;
             }
             // With no parameters, or no value, the event is logged with no value to sum.
-            if (hasValue) {
+            if (logWithoutValue) {
                 FB.LogAppEvent(key, null, parameters);
                 return;
             }

@@ -77,7 +77,7 @@ namespace AlreNor.Services.ExternalServices.Analytics {
             values = new Dictionary<string, object> {
                 { "mode", lastModeNameStarted }, { "level", lastLevelStarted }, { "score", score }
             };
-            var values1 = new Dictionary<string, object> {
+            var modeAndLevel = new Dictionary<string, object> {
                 { "mode", lastModeNameStarted }, { "level", lastLevelStarted }
             };
 
@@ -92,9 +92,9 @@ namespace AlreNor.Services.ExternalServices.Analytics {
                     numberOfAttempt.Add(lastModeNameStarted, 0);
                 }
                 numberOfAttempt[lastModeNameStarted]++;
-                AnalyticsCenter.SendEvent(GAME_ATTEMPT, numberOfAttempt[lastModeNameStarted], values1);
+                AnalyticsCenter.SendEvent(GAME_ATTEMPT, numberOfAttempt[lastModeNameStarted], modeAndLevel);
                 if (status == COMPLETION_STATUS.COMPLETED) {
-                    AnalyticsCenter.SendEvent(GAME_REACHED, values1);
+                    AnalyticsCenter.SendEvent(GAME_REACHED, modeAndLevel);
                     lastStageCleared[lastModeNameStarted] = lastLevelStarted;
                     // The attempt counter restarts at zero once a level is cleared, so it counts
                     // tries per level.
@@ -110,14 +110,14 @@ namespace AlreNor.Services.ExternalServices.Analytics {
                 else {
                     numberOfRetry[lastModeNameStarted + lastLevelStarted]++;
                 }
-                AnalyticsCenter.SendEvent(GAME_RETRY, values1);
+                AnalyticsCenter.SendEvent(GAME_RETRY, modeAndLevel);
             }
 
             // Saves after every game so the counters survive the app being killed.
             Save();
 
             //time of game
-            AnalyticsCenter.SendEvent(GAME_TIME, totalTime, values1);
+            AnalyticsCenter.SendEvent(GAME_TIME, totalTime, modeAndLevel);
         }
 
         #endregion

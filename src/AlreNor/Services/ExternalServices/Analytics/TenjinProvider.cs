@@ -18,7 +18,7 @@ namespace AlreNor.Services.ExternalServices.Analytics {
 		void Start(){
 			TenjinInstance = Tenjin.getInstance(API_KEY);
 			// Only these device fields are opted into collection.
-			List<string> missingValues = new List<string>{
+			List<string> optInParams = new List<string>{
 				"ip_address",
 				"advertising_id",
 				"developer_device_id",
@@ -34,7 +34,7 @@ namespace AlreNor.Services.ExternalServices.Analytics {
 				"timezone"
 			};
 
-			TenjinInstance.OptInParams(missingValues);
+			TenjinInstance.OptInParams(optInParams);
 			TenjinInstance.Connect();
 		}
 
