@@ -72,9 +72,9 @@ namespace AlreNor.Services.GameTools.OfflineShop
             if (imageSet) return;
             if (skin.img != null && skin.GetScriptable() != null)
             {
-                foreach (var i in playerImg)
+                foreach (var image in playerImg)
                 {
-                    i.sprite = skin.img;
+                    image.sprite = skin.img;
                 }
             }
 
@@ -82,9 +82,9 @@ namespace AlreNor.Services.GameTools.OfflineShop
             // it.
             skin.GetImage().Then(s =>
             {
-                foreach (var i in playerImg)
+                foreach (var image in playerImg)
                 {
-                    i.sprite = s;
+                    image.sprite = s;
                 }
 
                 imageSet = true;
@@ -108,11 +108,11 @@ namespace AlreNor.Services.GameTools.OfflineShop
             else
             {
                 skin.Select()
-                    .Then(b =>
+                    .Then(selected =>
                     {
                         // Success haptic when the select promise resolves true; failure haptic and
                         // an error message when it rejects.
-                        FeedbackHapticHandler.Trigger(b ? FeedbackHapticType.Success : FeedbackHapticType.Selection);
+                        FeedbackHapticHandler.Trigger(selected ? FeedbackHapticType.Success : FeedbackHapticType.Selection);
                         OnSelected(skin, null);
                     })
                     .Catch(err =>
@@ -128,22 +128,22 @@ namespace AlreNor.Services.GameTools.OfflineShop
         public abstract void OnLockedClicked(Skin<TCell, TSkin> s);
         public abstract void UpdateRewardedLoadingUI(bool loading);
 
-        private void SetMode(Mode m)
+        private void SetMode(Mode mode)
         {
             // Every other mode's object is hidden and its text reset to the raw template, so only
             // one status shows at a time.
-            foreach (var k in StatusesAccordingToMode.Keys)
+            foreach (var otherMode in StatusesAccordingToMode.Keys)
             {
-                if (k == m) continue;
-                var r = StatusesAccordingToMode[k];
+                if (otherMode == mode) continue;
+                var otherRefs = StatusesAccordingToMode[otherMode];
                 
-                if(r.go)
-                    r.go.SetActive(false);
-                if(r.text)
-                    r.text.text = r.str;
+                if(otherRefs.go)
+                    otherRefs.go.SetActive(false);
+                if(otherRefs.text)
+                    otherRefs.text.text = otherRefs.str;
             }
             
-            var modeRefs = StatusesAccordingToMode[m];
+            var modeRefs = StatusesAccordingToMode[mode];
             if (modeRefs.go)
                 modeRefs.go.SetActive(true);
             // Placeholders: {0} is the threshold, {1} what remains and {2} the user's value. Each

@@ -101,9 +101,9 @@ namespace AlreNor.Services.GameTools.OfflineShop
             return null;
         }
 
-        public virtual IPromise<bool> SelectSkinWithId(string str)
+        public virtual IPromise<bool> SelectSkinWithId(string id)
         {
-            var s = GetSkinWithId(str);
+            var s = GetSkinWithId(id);
             if (s != null)
                 return SelectSkin(s);
             return Promise<bool>.Resolved(false);

@@ -39,7 +39,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
             return patternPicker.GetRandomPattern(difficultyParams);
         }
 
-        internal int GetRandomDifficulty(float value)
+        internal int GetRandomDifficulty(float score)
         {
             // A single level ignores the score entirely.
             if (DifficultyLevels.Count == 1) return DifficultyLevels[0].GetRandomDifficulty();
@@ -47,9 +47,9 @@ namespace AlreNor.Services.GameTools.PatternSpawner
             // Levels are checked in list order, so they must be sorted by ascending MaxValue. A
             // score equal to a MaxValue falls into the next level. Scores above every level give
             // difficulty 0.
-            foreach (var v in DifficultyLevels)
+            foreach (var level in DifficultyLevels)
             {
-                if (value < v.MaxValue) return v.GetRandomDifficulty();
+                if (score < level.MaxValue) return level.GetRandomDifficulty();
             }
 
             return 0;
@@ -66,18 +66,18 @@ namespace AlreNor.Services.GameTools.PatternSpawner
         internal int GetRandomDifficulty()
         {
             var totalProbability = 0;
-            foreach (var v in Probabilities)
+            foreach (var probability in Probabilities)
             {
-                totalProbability += v.Weight;
+                totalProbability += probability.Weight;
             }
 
             // The integer Random.Range excludes its upper bound, so rand is in 1..total inclusive.
             // With weights 2 and 3 (total 5), rand 1–2 picks the first entry and 3–5 the second.
             var rand = Random.Range(1, totalProbability + 1);
-            foreach (var v in Probabilities)
+            foreach (var probability in Probabilities)
             {
-                rand -= v.Weight;
-                if (rand <= 0) return v.Difficulty;
+                rand -= probability.Weight;
+                if (rand <= 0) return probability.Difficulty;
             }
 
             // Reached only when there are no weights or every weight is zero or negative.
