@@ -23,7 +23,7 @@ namespace AlreNor.Services.MetaGame.Chest
         {
             base.Init(json, category);
             ChestElements = json["probabilities"].AsArray.ConvertIntoList<ChestElement>();
-            ActivationTime = (int)(json["activationTime"]);
+            ActivationTime = json["activationTime"];
         }
 
         public override JSONObject ToJSON()
@@ -94,8 +94,8 @@ namespace AlreNor.Services.MetaGame.Chest
         public override void Init(JSONObject json)
         {
             CategoryId = json["category_id"];
-            Quantity = (int)(json["quantity"]);
-            ItemProbability = (int)(json["probability"]);
+            Quantity = json["quantity"];
+            ItemProbability = json["probability"];
         }
 
         public override JSONObject ToJSON()

@@ -66,8 +66,7 @@ namespace AlreNor.Services.MetaGame.Chest
         {
             // Rounds up, so any part of a time unit costs a full currency: 90 with timePerCurrency
             // 60 costs 2.
-            double nbCurrencyUsed = Math.Ceiling(ActivationTime / (double) app.ModulesConfig["chests"]["timePerCurrency"]);
-            return nbCurrencyUsed;
+            return Math.Ceiling(ActivationTime / (double) app.ModulesConfig["chests"]["timePerCurrency"]);
         }
         
         public double GetNbCurrencyToAccelerate(AlreNorApplication app)
@@ -90,7 +89,6 @@ namespace AlreNor.Services.MetaGame.Chest
         
         public bool IsActivationTimeOver()
         {
-            var difTime = DataCache.GetTimeStamp() - ActivatedAt;
             return GetTimeRemaining() <= 0;
         }
 

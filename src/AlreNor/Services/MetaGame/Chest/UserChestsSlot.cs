@@ -37,11 +37,10 @@ namespace AlreNor.Services.MetaGame.Chest
 
         public override JSONObject ToJSON()
         {
-            var values = new JSONObject
+            return new JSONObject
             {
                 { "user_chests", UserChests.ConvertIntoJSONArray() }
             };
-            return values;
         }
 
         public void Save()
@@ -76,11 +75,11 @@ namespace AlreNor.Services.MetaGame.Chest
                 });
         }
         
-        public void RemoveChest(UserChest chestProduct)
+        public void RemoveChest(UserChest userChest)
         {
-            if (UserChests.Contains(chestProduct))
+            if (UserChests.Contains(userChest))
             {
-                UserChests.Remove(chestProduct);
+                UserChests.Remove(userChest);
                 Save();
             }
         }

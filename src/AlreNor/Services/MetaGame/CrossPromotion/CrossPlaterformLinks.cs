@@ -56,19 +56,18 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             platforms.Add("android");
             platforms.Add("web");
             platforms.Add("ios");
-            string mDebugLink = null;
+            string link = null;
             foreach (string platform in platforms)
             {
                 if (links.ContainsKey(platform))
                 {
-                    mDebugLink = links[platform];
+                    link = links[platform];
                     break;
                 }
             }
-            if (mDebugLink == null)
+            if (link == null)
                 return null;
-            string advertisingId = string.Empty;
-            advertisingId = SystemInfo.deviceUniqueIdentifier;
+            string advertisingId = SystemInfo.deviceUniqueIdentifier;
             string siteId = (ApplicationController.Application == null ? UnityEngine.Application.identifier : ApplicationController.Application.Slug);
             JSONObject mBody = new JSONObject();
             mBody.Add("advertising_id", advertisingId);
@@ -76,7 +75,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             mBody.Add("remote_click_id", System.Guid.NewGuid().ToString());
             // Adds device id, site id and a fresh click id as query parameters, so each call
             // returns a different URL.
-            return WebRequest.BuildQueryString(mDebugLink, mBody);
+            return WebRequest.BuildQueryString(link, mBody);
         }
     }
 }

@@ -59,23 +59,21 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
 
             string mURL = "/public/cross_promotion/get/config";
             string mRootKey = "applications";
-            JSONObject mParams = mBody;
             // Cache key and file name include both format and platform, so each pair is cached
             // separately for seven days.
             string mKey = "CROSS_PROMOTION_APPS_" + adsType + "_" + (string)mBody["platform"];
             string mName = "cross_promotion_apps_" + adsType + "_" + (string)mBody["platform"] + ".json";
-            bool mForceReset = forceReset;
-            return DataLoader.GetJSONArray(mURL, mRootKey, mParams, mKey, true, mName, adminUse, false, mForceReset, true, null, 7, TIME_UNIT.Days)
+            return DataLoader.GetJSONArray(mURL, mRootKey, mBody, mKey, true, mName, adminUse, false, forceReset, true, null, 7, TIME_UNIT.Days)
                 .Then<CrossPromotionModel>(apps =>
                 {
-                    List<CrossPromotionModel> promotions = new List<CrossPromotionModel>();
+                    List<CrossPromotionModel> candidates = new List<CrossPromotionModel>();
                     int totalWeight = 0;
                     // Entries whose JSON fails InitWithCheck are still added, with whatever fields
                     // were filled before the check stopped.
                     for (int i = 0; i < apps.Count; ++i)
                     {
-                        promotions.Add(new CrossPromotionModel(apps[i].AsObject, isVideo, adsType));
-                        totalWeight += promotions[i].Weight;
+                        candidates.Add(new CrossPromotionModel(apps[i].AsObject, isVideo, adsType));
+                        totalWeight += candidates[i].Weight;
                     }
                     System.Random r = new System.Random();
                     // rand falls in 1..totalWeight. With weights 3 and 5, rand 1..3 picks the
@@ -85,17 +83,17 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                     // Stops once rand drops to zero or below, leaving index on the app whose
                     // weight covered it; zero-weight apps can still be picked when rand starts at
                     // 1 and they come first.
-                    while (rand > 0 && index + 1 < promotions.Count)
+                    while (rand > 0 && index + 1 < candidates.Count)
                     {
-                        rand -= (promotions[++index].Weight);
+                        rand -= (candidates[++index].Weight);
                     }
                     // An empty app list never enters the loop, so index stays -1 and the promise
                     // is rejected.
-                    if (index < 0 || index >= promotions.Count)
+                    if (index < 0 || index >= candidates.Count)
                     {
                         return Promise<CrossPromotionModel>.Rejected(new AlreNorError(ERROR_STATUS.UNKNOWN_ERROR, "No app to promote."));
                     }
-                    CrossPromotionModel promotion = promotions[index];
+                    CrossPromotionModel promotion = candidates[index];
                     if (CrossPromotionController.promotions.ContainsKey(adsType))
                         CrossPromotionController.promotions[adsType] = promotion;
                     else

@@ -237,8 +237,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
         /// </summary>
         private string GetCrossPromoVideoPlayerKey(CrossPromotionModel crossPromotionModel)
         {
-            var key = crossPromotionModel.Slug + "_" + crossPromotionModel.AdsType;
-            return key;
+            return crossPromotionModel.Slug + "_" + crossPromotionModel.AdsType;
         }
 
         public IPromise<CrossPromotionModel> CheckAndDisplayCrossPromo(CROSSPROMOTION_TYPE crossPromotionType)
@@ -268,10 +267,9 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             
             // Stops every other video first, so only one promotion uses the shared texture at a
             // time.
-            foreach (var videoPlayer in CrossPromotionVideoPlayer)
+            foreach (var entry in CrossPromotionVideoPlayer)
             {
-                var key = videoPlayer.Key;
-                HideCrossPromo(videoKey: key);
+                HideCrossPromo(videoKey: entry.Key);
             }
             
             // Dropping the cached fetch makes the Init below request a new promotion, so the next
@@ -299,11 +297,11 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
         public bool IsCrossPromoReady(CROSSPROMOTION_TYPE crossPromotionType)
         {
             var adType = CrossPromotionController.crossPromotionAdsTypes[crossPromotionType].adsType;
-            var promotion = CrossPromotionController.promotions;
-            var promotionIsMissing = promotion == null || !promotion.ContainsKey(adType);
+            var promotions = CrossPromotionController.promotions;
+            var promotionIsMissing = promotions == null || !promotions.ContainsKey(adType);
             // Builds the same slug plus "_" plus ads type key as GetCrossPromoVideoPlayerKey; the
             // two must stay in step.
-            var promotionKey = promotion == null || !promotion.ContainsKey(adType) ? string.Empty : promotion[adType].Slug + "_" + adType;
+            var promotionKey = promotions == null || !promotions.ContainsKey(adType) ? string.Empty : promotions[adType].Slug + "_" + adType;
             var videoIsMissing = CrossPromotionController.crossPromotionAdsTypes[crossPromotionType].isVideo && (CrossPromotionVideoPlayer == null || !CrossPromotionVideoPlayer.ContainsKey(promotionKey));
 
             return !promotionIsMissing && !videoIsMissing;

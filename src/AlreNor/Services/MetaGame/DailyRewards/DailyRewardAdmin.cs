@@ -19,9 +19,8 @@ namespace AlreNor.Services.MetaGame.DailyRewards
 			return ApplicationController.GetSelectedApplication(true).Then(selectedApplication =>
 				{
 					var appKey = selectedApplication.Slug;
-					var cacheKey = forceReset;
 					return ApplicationController
-					       .GetOne(appKey, true, cacheKey)
+					       .GetOne(appKey, true, forceReset)
 					       .Then(application => application.DailyReward);
 				}
 			);
