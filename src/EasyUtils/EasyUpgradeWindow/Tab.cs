@@ -15,15 +15,15 @@ namespace EasyUtils.EasyUpgradeWindow
 
         public bool IsShown { get; private set; }
 
-        private Button _togglebttn;
+        private Button _button;
 
         private void Awake()
         {
-            _togglebttn = GetComponent<Button>();
+            _button = GetComponent<Button>();
             // Transitions are turned off so the button's own visuals do not interfere with the
             // tab's shown/hidden look.
-            _togglebttn.transition = Selectable.Transition.None;
-            _togglebttn.onClick.AddListener(OnClick);
+            _button.transition = Selectable.Transition.None;
+            _button.onClick.AddListener(OnClick);
         }
 
         private void OnClick()
@@ -48,10 +48,10 @@ namespace EasyUtils.EasyUpgradeWindow
 
         private void Reset()
         {
-            Button _tabbutton = GetComponent<Button>();
-            if (_tabbutton != null)
+            Button button = GetComponent<Button>();
+            if (button != null)
             {
-                _tabbutton.transition = Selectable.Transition.None;
+                button.transition = Selectable.Transition.None;
             }
         }
     }

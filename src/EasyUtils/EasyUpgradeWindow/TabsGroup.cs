@@ -44,8 +44,8 @@ namespace EasyUtils.EasyUpgradeWindow
 
             // Example: width 500, 3 cells of 100 gives (500-300)/2 = 100 spacing; overlap is
             // clamped to 0.
-            float width = (Size.x - (currentTabCount * gridLayoutGroup.cellSize.x)) / (currentTabCount - 1);
-            gridLayoutGroup.spacing = new Vector2(width < 0f ? 0f : width, gridLayoutGroup.spacing.y);
+            float spacing = (Size.x - (currentTabCount * gridLayoutGroup.cellSize.x)) / (currentTabCount - 1);
+            gridLayoutGroup.spacing = new Vector2(spacing < 0f ? 0f : spacing, gridLayoutGroup.spacing.y);
         }
 
         private void OnValidate()

@@ -91,10 +91,10 @@ namespace EasyUtils.EasyUpgradeWindow
             var frame = _frames[clicked_index];                      
             // Moving the window to the last sibling draws it on top of the others.
             frame.window.transform.SetAsLastSibling();
-            foreach (var frames in _frames)
+            foreach (var other in _frames)
             {
-                frames.shown = false;
-                frames.tab.toggledObj.SetActive(false);
+                other.shown = false;
+                other.tab.toggledObj.SetActive(false);
             }
             frame.shown = true;
             frame.tab.toggledObj.SetActive(true);
@@ -127,39 +127,39 @@ namespace EasyUtils.EasyUpgradeWindow
 
         #endregion
 
-        #region Utilities TabsGroup && ObjectsGroup creation
+        #region Utilities TabsGroup && WindowsGroup creation
         /// <summary>
         /// Editor setup: creates missing groups, puts tabs in the top third and windows in the
         /// bottom two thirds.
         /// </summary>
         private void Reset()
         {
-            TabsGroup _tabsGroup = GetComponentInChildren<TabsGroup>();
-            WindowsGroup _windowsGroup = GetComponentInChildren<WindowsGroup>();
-            if (_tabsGroup == null)
+            TabsGroup tabsGroup = GetComponentInChildren<TabsGroup>();
+            WindowsGroup windowsGroup = GetComponentInChildren<WindowsGroup>();
+            if (tabsGroup == null)
             {
-                _tabsGroup = AddGroup("[TABS_GROUP]", typeof(TabsGroup), this.transform) as TabsGroup;
+                tabsGroup = AddGroup("[TABS_GROUP]", typeof(TabsGroup), this.transform) as TabsGroup;
             }
 
-            if (_windowsGroup == null)
+            if (windowsGroup == null)
             {
-                _windowsGroup = AddGroup("[WINDOW_GROUP]", typeof(WindowsGroup), this.transform) as WindowsGroup;
+                windowsGroup = AddGroup("[WINDOW_GROUP]", typeof(WindowsGroup), this.transform) as WindowsGroup;
             }
 
-            if (_tabsGroup == null)
+            if (tabsGroup == null)
             {
                 Debug.LogErrorFormat("Error : no TabsGroup window found");
                 return;
             }
 
-            if (_windowsGroup == null)
+            if (windowsGroup == null)
             {
                 Debug.LogErrorFormat("Error : no WindowGroup window found");
                 return;
             }
 
-            TrySetPosition((RectTransform)_tabsGroup.transform, new Vector2(0, 1), new Vector2(1, 1), new Vector2(0.5f, 1), new Vector2(0, Size.y / 3f));
-            TrySetPosition((RectTransform)_windowsGroup.transform, new Vector2(0, 0), new Vector2(1, 0), new Vector2(0.5f, 0), new Vector2(0, Size.y / 3f * 2));
+            TrySetPosition((RectTransform)tabsGroup.transform, new Vector2(0, 1), new Vector2(1, 1), new Vector2(0.5f, 1), new Vector2(0, Size.y / 3f));
+            TrySetPosition((RectTransform)windowsGroup.transform, new Vector2(0, 0), new Vector2(1, 0), new Vector2(0.5f, 0), new Vector2(0, Size.y / 3f * 2));
         }
 
         private void TrySetPosition(RectTransform group_rect_transform, Vector2 anchor_min, Vector2 anchor_max, Vector2 pivot, Vector2 size)
