@@ -47,8 +47,7 @@ namespace LevelDesign
                     return true;
                 }
                 
-                // Uses the literal 4, which matches SpecialLevelInterval; keep the two in step.
-                return CurrentLevelIndex > 0 && CurrentLevelIndex % 4 == 0;
+                return CurrentLevelIndex > 0 && CurrentLevelIndex % SpecialLevelInterval == 0;
             }
         }
         
@@ -63,7 +62,7 @@ namespace LevelDesign
                 
                 // Indices 3, 7, 11 and so on are special, meaning every fourth level counting from
                 // one; index 0 never is.
-                return CurrentLevelIndex > 0 && (CurrentLevelIndex + 1) % 4 == 0;
+                return CurrentLevelIndex > 0 && (CurrentLevelIndex + 1) % SpecialLevelInterval == 0;
             }
         }
 
@@ -217,7 +216,7 @@ namespace LevelDesign
             System.Type type = ModesUtils.ModeMap[mode];
             // The new GameObject carries the mode component, whose Awake applies the mode while
             // the level is still being built.
-            GameObject go = new GameObject("SpecialMode", type);
+            new GameObject("SpecialMode", type);
         }
 
         /// <summary>
@@ -240,8 +239,7 @@ namespace LevelDesign
         private Pattern GetPatternByDifficulty(Difficulty difficulty)
         {
             List<Pattern> matchingPatterns = allPatterns.FindAll(p => p.Difficulty == difficulty);
-            Pattern selectedPattern = matchingPatterns.RandomElement();
-            return selectedPattern;
+            return matchingPatterns.RandomElement();
         }
         
         [Button("WinLevel"), UsedImplicitly]

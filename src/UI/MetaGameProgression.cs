@@ -23,7 +23,7 @@ namespace UI
             Time.timeScale = 1;
 			animator = GetComponent<Animator>();
             // Position inside the four-race cycle, 0 to 3; level 9 gives index 1.
-            index = LevelBuilder.CurrentLevelIndex % 4;
+            index = LevelBuilder.CurrentLevelIndex % LevelBuilder.SpecialLevelInterval;
 			animator.SetInteger("index", index);
 		}
 	

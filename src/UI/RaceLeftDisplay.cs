@@ -19,9 +19,9 @@ namespace UI
 
 
 			// With intervalStart 8 and level 9, the next special level is 12.
-			var nextspecialLevel = intervalStart + 4;
+			var nextSpecialLevel = intervalStart + LevelBuilder.SpecialLevelInterval;
 			// With offset 0 that gives left = 12 - 9 = 3.
-			left = nextspecialLevel - (LevelBuilder.CurrentLevelIndex + offset);
+			left = nextSpecialLevel - (LevelBuilder.CurrentLevelIndex + offset);
 			// The label hides itself once the count, offset included, reaches zero.
 			if (left + offset == 0)
 			{
