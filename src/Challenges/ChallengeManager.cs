@@ -126,12 +126,12 @@ namespace Challenges
         {
             // A type with exactly one log gets its count bumped; any other count (normally zero)
             // gets a new entry appended.
-            var lstChallenges = challengeCompletionHistory.FindAll(c => c.type == completedChallenge.type);
+            var typeLogs = challengeCompletionHistory.FindAll(c => c.type == completedChallenge.type);
 
-            if (lstChallenges.Count == 1)
+            if (typeLogs.Count == 1)
             {
-                lstChallenges[0].completionCount++;
-                lstChallenges[0].lastCompletion = DateTime.UtcNow;
+                typeLogs[0].completionCount++;
+                typeLogs[0].lastCompletion = DateTime.UtcNow;
             }
             else
             {
@@ -199,14 +199,14 @@ namespace Challenges
             }
 
             int minCompletionCount = challengeCompletionHistory.Min(c => c.completionCount);
-            var orderedByType = challengeCompletionHistory.Where(c => c.completionCount == minCompletionCount).ToList();
+            var leastCompleted = challengeCompletionHistory.Where(c => c.completionCount == minCompletionCount).ToList();
 
-            if (orderedByType.Count > 1)
+            if (leastCompleted.Count > 1)
             {
-                orderedByType.Sort((c1, c2) => DateTime.Compare(c1.lastCompletion, c2.lastCompletion));
+                leastCompleted.Sort((c1, c2) => DateTime.Compare(c1.lastCompletion, c2.lastCompletion));
             }
 
-            return orderedByType[0].type;
+            return leastCompleted[0].type;
         }
 
 

@@ -17,17 +17,14 @@ namespace UI
 		{
 			// Uses a fixed en-US culture, so the output never depends on the device locale; C0
 			// rounds to whole units, so 1234.6 gives "$1,235".
-			string formatted = string.Format(CultureInfo.GetCultureInfo("en-US"),"{0:C0}", amount);
-			return formatted;
+			return string.Format(CultureInfo.GetCultureInfo("en-US"),"{0:C0}", amount);
 		}
 
 		public static string FormatWithoutCurrencySign(float amount)
 		{
-			var formatted = Format(amount);
 			// The sign becomes a space rather than being removed, so the result starts with a
 			// space: " 1,235".
-			var result = formatted.Replace('$', ' ');
-			return result;
+			return Format(amount).Replace('$', ' ');
 		}
 	}
 }

@@ -43,7 +43,7 @@ namespace UI
 
 			// The image is encoded to PNG on every click; Callback runs when the platform share
 			// ends.
-			var result = NatShare.Implementation.ShareImage(texture2D.EncodeToPNG(), message, Callback);
+			NatShare.Implementation.ShareImage(texture2D.EncodeToPNG(), message, Callback);
 			AnalyticsCenter.SendEvent("Photo sharing clicked");
 		}
 
@@ -61,7 +61,7 @@ namespace UI
 
 			// The active render texture is saved and put back afterwards so other rendering is not
 			// disturbed.
-			var temporarRenderTexture = RenderTexture.active;
+			var previousActive = RenderTexture.active;
 
 
 			// The cast throws if the RawImage holds anything other than a RenderTexture.
@@ -70,7 +70,7 @@ namespace UI
 			// first.
 			texture2D.ReadPixels(new Rect(0, 0, tex.width, tex.height), 0, 0);
 			texture2D.Apply(false);
-			RenderTexture.active = temporarRenderTexture;
+			RenderTexture.active = previousActive;
 
 			return texture2D;
 		}

@@ -177,8 +177,7 @@ namespace UI.Shop
         {
             // Skin prefabs are loaded from Resources/Skins/ by product id; a missing prefab gives
             // null.
-            var prefab = Resources.Load<Snowboarder>(Path + skinId);
-            return prefab;
+            return Resources.Load<Snowboarder>(Path + skinId);
         }
         public static void UnlockSkin(string skinId)
         {

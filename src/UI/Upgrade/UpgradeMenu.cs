@@ -188,10 +188,10 @@ namespace UI.Upgrade
         public int ComputeEarning(float raceProgress, int rank, bool isVictory)
         {
             // From 90% progress the race counts as finished and pays in full.
-            var rateFinish = raceProgress >= 0.9f;
+            var countsAsFinished = raceProgress >= 0.9f;
 
             var money = rewardCurve.Evaluate(LevelBuilder.CurrentLevelIndex);
-            if (!rateFinish)
+            if (!countsAsFinished)
                 money *= raceProgress;
             // Victory multipliers: rank 1 times 10, rank 2 times 5, rank 3 times 2, other ranks
             // unchanged.

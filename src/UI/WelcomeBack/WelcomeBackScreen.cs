@@ -69,9 +69,9 @@ namespace UI.WelcomeBack
         {
             GetComponentInChildren<WelcomeBackCollectButton>().SetReward(reward, upgradeMenu);
             GetComponentInChildren<WelcomeBackRewardedCollectButton>().SetReward(reward * 2, upgradeMenu);
-            var amount = GetComponentInChildren<WelcomeBackAmountDisplay>();
-            if (amount != null)
-                amount.SetReward(reward);
+            var amountDisplay = GetComponentInChildren<WelcomeBackAmountDisplay>();
+            if (amountDisplay != null)
+                amountDisplay.SetReward(reward);
         }
 
         public void OnCollected()
