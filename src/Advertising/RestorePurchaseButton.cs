@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Advertising
 {
@@ -13,8 +12,6 @@ namespace Advertising
             {
                 Destroy(gameObject);
             }
-            
-            var button = GetComponent<Button>();
         }
     }
 }

@@ -40,10 +40,10 @@ namespace FX
             // falls back to the index-based cycle.
             if (LevelBuilder.IsSpecialLevel)
             {
-                var f = specialTimeOfDaySettings.Find((daySetting) => daySetting.mode == LevelBuilder.CurrentSpecialLevel);
-                if (f != null)
+                var specialSetting = specialTimeOfDaySettings.Find((daySetting) => daySetting.mode == LevelBuilder.CurrentSpecialLevel);
+                if (specialSetting != null)
                 {
-                    return f.setting;
+                    return specialSetting.setting;
                 }
             }
             

@@ -21,13 +21,13 @@ namespace FX
         void OnScreenShotReceived(RenderTexture tex)
         {
             var image = GetComponentInChildren<RawImage>(true);
-            var parentSize = image.transform.parent.GetComponent<RectTransform>().sizeDelta.x;
+            var parentWidth = image.transform.parent.GetComponent<RectTransform>().sizeDelta.x;
             var rectTransform = (RectTransform) image.transform;
             
             // For a 1920x1080 texture and a parent 600 wide the ratio is about 1.78, giving
             // 600x337.5.
             var aspectRatio = (float) tex.width / tex.height;
-            rectTransform.sizeDelta= new Vector2(parentSize, parentSize / aspectRatio);
+            rectTransform.sizeDelta= new Vector2(parentWidth, parentWidth / aspectRatio);
 
             image.texture = tex;
             

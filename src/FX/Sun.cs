@@ -12,10 +12,9 @@ namespace FX
         [SerializeField] private float zOffset;
         void Update()
         {
-            var myTranfo = transform;
             var playerPosition = Snowboarder.Player().transform.position;
             var zPosition = playerPosition.z + this.zOffset;
-            myTranfo.SetPosition(z: zPosition);
+            transform.SetPosition(z: zPosition);
         }
     }
 }

@@ -73,9 +73,8 @@ namespace Gameplay.Player {
     }
     Quaternion ComputeRotation() {
       if (ShouldSnap) return target.transform.rotation;
-      var r = this.transform.rotation;
       // Smoothing raw Euler angles can take the long way round when an angle wraps past 0/360.
-      return Quaternion.Euler(Vector3.SmoothDamp(r.eulerAngles, target.transform.rotation.eulerAngles, ref rotationVelocity, smoothTime));
+      return Quaternion.Euler(Vector3.SmoothDamp(this.transform.rotation.eulerAngles, target.transform.rotation.eulerAngles, ref rotationVelocity, smoothTime));
     }
     Vector3 ComputePosition() {
       Vector3 current = this.ShouldSnap

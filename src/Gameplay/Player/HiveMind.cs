@@ -229,8 +229,8 @@ namespace Gameplay.Player {
       var bottom = position;
       // Casts down from 100 units above to find the ground; if nothing is hit the player's own
       // height is kept.
-      if (Physics.Raycast(top, bottom - top, out var hitPoint))
-        return hitPoint.point.y;
+      if (Physics.Raycast(top, bottom - top, out var hit))
+        return hit.point.y;
       return position.y;
     }
 

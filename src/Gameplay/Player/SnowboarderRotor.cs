@@ -123,8 +123,7 @@ namespace Gameplay.Player
             var isInAir = Snowboarder.IsInAir;
             var hasCollidedWithLoopingLayer =
                 layersForRotation == (layersForRotation | (1 << Snowboarder.LastCollisionLayer));
-            var value = isInAir && hasCollidedWithLoopingLayer;
-            return value;
+            return isInAir && hasCollidedWithLoopingLayer;
         }
     }
 }

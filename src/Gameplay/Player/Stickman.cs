@@ -87,10 +87,10 @@ namespace Gameplay.Player
 
         private void Update()
         {
-            var hasTransition = Animator.GetAnimatorTransitionInfo(0);
+            var transitionInfo = Animator.GetAnimatorTransitionInfo(0);
 
             // Tricks start only after the Ride to Air transition has fully finished.
-            var transitionFromRideToAir = hasTransition.IsName("Ride -> Air");
+            var transitionFromRideToAir = transitionInfo.IsName("Ride -> Air");
             var isCurrentlyInAir = Animator.GetCurrentAnimatorStateInfo(0).IsName("Air");
 
 
@@ -101,7 +101,7 @@ namespace Gameplay.Player
 
             if (!isInWaitMode && !isDead)
             {
-                SetSnowSnowEmission(!InAir);
+                SetSnowEmission(!InAir);
                 SetTrails(InAir);
             }
         }
@@ -120,7 +120,7 @@ namespace Gameplay.Player
 
         public void WaitMode()
         {
-            SetSnowSnowEmission(false);
+            SetSnowEmission(false);
             Animator.Play("Wait", 0, UnityEngine.Random.Range(0f, 1f));
             isInWaitMode = true;
         }
@@ -170,7 +170,7 @@ namespace Gameplay.Player
             TriggerLandingAnimation(collisionForce);
         }
 
-        private void SetSnowSnowEmission(bool isActive)
+        private void SetSnowEmission(bool isActive)
         {
             foreach (var trailParticle in trailParticles)
             {
@@ -220,7 +220,7 @@ namespace Gameplay.Player
             Animator.enabled = false;
             InAir = false;
             isDead = true;
-            SetSnowSnowEmission(false);
+            SetSnowEmission(false);
             // Trails are switched on at death while snow emission stops.
             SetTrails(true);
         }
